@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class E {
+
+	/// <summary>
+	/// Values are implicit ints from zero; reordering shifts any stored values.
+	/// </summary>
+	public enum RoomEvent {
+		Entered,
+		Exited,
+		CombatStart,
+		CombatEnd,
+		GenerationDone
+	}
+
+}
