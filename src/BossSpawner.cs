@@ -91,7 +91,7 @@ public class BossSpawner : AppBase , IReactToRoom , IDamageable
 					bossHealthBar.AddListener(stats);
 					
 					//and add self as listener for boss death
-					stats.AddListener(this);
+					stats.AddListener(this, null, null);
 					SoundManager.Instance.StopMusic();
 
 					//disable player

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class DrawGenerationDebug : MonoBehaviour {
+public class DrawGenerationDebug : MonoBehaviour, IRecieveLevelData {
     [SerializeField]
     private GridLayoutGroup gridLayout;
     [SerializeField]
@@ -9,6 +9,14 @@ public class DrawGenerationDebug : MonoBehaviour {
 
     private DrawGenerationDebugData[,] data;
     private IntVector2 gridSize;
+
+    /// <summary>
+    /// Draws each generated floor: the grid at its size, then the rooms.
+    /// </summary>
+    public void OnDataGenerated(RoomData[,] _roomData, System.Random _rnd, string _seed, IntVector2 _startLocation) {
+        FillGrid(new IntVector2(_roomData.GetLength(1), _roomData.GetLength(0)));
+        UpdateGrid(_roomData);
+    }
 
     /// <summary>
     /// Rebuilds cells row by row. data is indexed [y, x], and a constraintCount of x makes each

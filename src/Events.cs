@@ -1,10 +1,35 @@
 using UnityEngine;
 using System;
-using E = Events;
 
 public interface IDamageCallback
 {
 	void OnDamageDone(GameObject _target);
+}
+
+public interface IDamageable
+{
+	void OnDamaged(DamageInfo _damageInfo);
+	void OnDeath();
+}
+
+public interface IHealable
+{
+	void OnHealed(float _minhp, float _maxhp);
+}
+
+public interface IInvulnerable
+{
+	void BecameInvulnerable(bool _isInvulnerable);
+}
+
+public interface IReactToItem
+{
+	void OnLooted();
+}
+
+public interface IRecieveLevelData
+{
+	void OnDataGenerated(RoomData[,] _roomData, System.Random _rnd, string _seed, IntVector2 _startLocation);
 }
 
 public interface IInteractable

@@ -5,19 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum RoomType
-{
-    Empty,
-    Start,
-    Battle,
-    Treasure,
-    Boss,
-    Secret,
-    Shop,
-    Gauntlet
-
-}
-
 //A file to control level generation
 [System.Serializable]
 [RequireComponent(typeof(LevelRoomGenerator))]
@@ -84,13 +71,13 @@ public class LevelDataGenerator : AppBase
             int plusSeed = PlayerPrefs.GetInt("lv");
             // The saved "lv" value is added to the seed hash, so one seed gives a different but
             // repeatable floor on each level.
-            rnd = new System.Random(randomSeed.GetHashCode() + plusSeed);
+            rnd = new System.Random(randomSeed.StableHashCode() + plusSeed);
         }
         else
         {
             var chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
             this.randomSeed = RandomUtils.Random(chars, 8);
-            rnd = new System.Random(randomSeed.GetHashCode());
+            rnd = new System.Random(randomSeed.StableHashCode());
             // The new seed is saved so the next Start reuses it through the branch above.
             PlayerPrefs.SetString("Seed", randomSeed);
         }

@@ -26,7 +26,7 @@ public class LevelMiniMap : AppBase, IReactToRoom, IRecieveLevelData
     public void OnRoomEvent(E.RoomEvent _event, IntVector2 _gridPos)
     {
 
-        if (_event == E.RoomEvent.EnterRoom)
+        if (_event == E.RoomEvent.Entered)
         {
             RevealNeighboringRooms(_gridPos);
             FocusLocation(_gridPos);

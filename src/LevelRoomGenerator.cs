@@ -73,7 +73,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         rnd = _rnd;
         // A separate stream for room Init keeps those draws from shifting the scene picks made
         // with rnd, and the reverse.
-        rndRoom = new System.Random(_seed.GetHashCode());
+        rndRoom = new System.Random(_seed.StableHashCode());
         allRooms = new Room[_roomData.GetLength(1), _roomData.GetLength(0)];
         startLocation = _startLocation;
         roomData = _roomData;
@@ -154,6 +154,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
 
         //Spawn player
         Player spawnPlayer = Instantiate(Assets.prefabPlayer);
+        spawnPlayer.Stats.AddListener(CameraManager.Instance, null, null);
         spawnPlayer.DisplayFallAnimation();
     }
 

@@ -1,0 +1,173 @@
+// Stand-in for UnityEngine's physics: colliders as world boxes, triggers, overlap queries and the character controller.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public abstract class Collider : Component
+    {
+        static int counter;
+        internal readonly int id = ++counter;
+        public bool enabled = true;
+        public bool isTrigger;
+        public Vector3 center;
+
+        internal virtual bool HasBox => true;
+        internal abstract Vector3 HalfSize { get; }
+
+        /// <summary>The world box: rotated and scaled half size around the transformed center.</summary>
+        internal Bounds BoundsAt(Vector3 position)
+        {
+            Vector3 s = transform.lossyScale, h = Vector3.Scale(HalfSize, new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)));
+            Quaternion r = transform.rotation;
+            Vector3 ax = r * new Vector3(h.x, 0, 0), ay = r * new Vector3(0, h.y, 0), az = r * new Vector3(0, 0, h.z);
+            Vector3 ext = new Vector3(Math.Abs(ax.x) + Math.Abs(ay.x) + Math.Abs(az.x), Math.Abs(ax.y) + Math.Abs(ay.y) + Math.Abs(az.y), Math.Abs(ax.z) + Math.Abs(ay.z) + Math.Abs(az.z));
+            return new Bounds { center = position + r * Vector3.Scale(s, center), extents = ext };
+        }
+        public Bounds bounds => BoundsAt(transform.position);
+        public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
+        internal bool Live => enabled && !destroyed && go.live && HasBox;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 size = Vector3.one;
+        internal override Vector3 HalfSize => size * 0.5f;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public float radius = 0.5f;
+        internal override Vector3 HalfSize => new Vector3(radius, radius, radius);
+    }
+
+    public class CapsuleCollider : Collider
+    {
+        public float radius = 0.5f;
+        public float height = 2f;
+        internal override Vector3 HalfSize => new Vector3(radius, Math.Max(height * 0.5f, radius), radius);
+    }
+
+    /// <summary>Has no box: meshes take part in nothing.</summary>
+    public class MeshCollider : Collider
+    {
+        internal override bool HasBox => false;
+        internal override Vector3 HalfSize => Vector3.zero;
+    }
+
+    public class ControllerColliderHit
+    {
+        public Collider collider { get; internal set; }
+        public GameObject gameObject => collider.gameObject;
+        public Transform transform => collider.transform;
+    }
+
+    /// <summary>Moves on a flat floor at height 0 and is stopped by solid colliders, which it reports as hits.</summary>
+    public class CharacterController : Collider
+    {
+        public float radius = 0.5f;
+        public float height = 2f;
+        internal override Vector3 HalfSize => new Vector3(radius, height * 0.5f, radius);
+        public bool isGrounded { get; private set; }
+
+        public CollisionFlags Move(Vector3 motion)
+        {
+            Vector3 from = transform.position, to = from + motion;
+            if (to.y < 0) to.y = 0;
+            isGrounded = to.y <= 0;
+            var blockers = Physics.Blocking(this, from, to);
+            if (blockers.Count > 0) to = new Vector3(from.x, to.y, from.z);
+            transform.position = to;
+            foreach (var b in blockers)
+                foreach (var mb in go.components.OfType<MonoBehaviour>().ToList())
+                    Engine.Call(mb, "OnControllerColliderHit", new ControllerColliderHit { collider = b });
+            return blockers.Count > 0 ? CollisionFlags.Sides : CollisionFlags.None;
+        }
+    }
+
+    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Transform transform => collider?.transform;
+        public Vector3 point { get; internal set; }
+        public float distance { get; internal set; }
+    }
+
+    public static class Physics
+    {
+        public const int AllLayers = ~0;
+        internal static List<Collider> colliders = new List<Collider>();
+        static HashSet<(int, int)> ignored = new HashSet<(int, int)>();
+        static List<(Collider a, Collider b)> touching = new List<(Collider, Collider)>();
+
+        internal static void Reset() { colliders.Clear(); ignored.Clear(); touching.Clear(); }
+
+        static (int, int) Key(Collider a, Collider b) => a.id < b.id ? (a.id, b.id) : (b.id, a.id);
+        static bool SameBody(Collider a, Collider b) => a.transform.root == b.transform.root;
+
+        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true)
+        {
+            if (ignore) ignored.Add(Key(a, b)); else ignored.Remove(Key(a, b));
+        }
+
+        public static bool GetIgnoreCollision(Collider a, Collider b) => ignored.Contains(Key(a, b));
+
+        internal static List<Collider> Blocking(CharacterController mover, Vector3 from, Vector3 to)
+        {
+            Bounds before = mover.BoundsAt(from), after = mover.BoundsAt(to);
+            return colliders.Where(c => c.Live && !c.isTrigger && c != mover && !SameBody(c, mover) && !ignored.Contains(Key(c, mover)))
+                .Where(c => { var b = c.bounds; return b.Intersects(after) && !b.Intersects(before); }).ToList();
+        }
+
+        /// <summary>After each fixed step: pairs with a trigger that start or stop overlapping.</summary>
+        internal static void Step()
+        {
+            var live = colliders.Where(c => c.Live).ToList();
+            var boxes = live.ToDictionary(c => c, c => c.bounds);
+            var now = new List<(Collider, Collider)>();
+            foreach (var t in live.Where(c => c.isTrigger))
+                foreach (var o in live)
+                {
+                    if (o == t || (o.isTrigger && o.id < t.id) || SameBody(o, t) || ignored.Contains(Key(o, t))) continue;
+                    if (boxes[t].Intersects(boxes[o])) now.Add((t, o));
+                }
+            var before = new HashSet<(int, int)>(touching.Select(p => Key(p.a, p.b)));
+            var after = new HashSet<(int, int)>(now.Select(p => Key(p.Item1, p.Item2)));
+            var exits = touching.Where(p => !after.Contains(Key(p.a, p.b)) && p.a.Live && p.b.Live).ToList();
+            var enters = now.Where(p => !before.Contains(Key(p.Item1, p.Item2))).ToList();
+            touching = now;
+            foreach (var (a, b) in exits) { Send(a, "OnTriggerExit", b); Send(b, "OnTriggerExit", a); }
+            foreach (var (a, b) in enters) { Send(a, "OnTriggerEnter", b); Send(b, "OnTriggerEnter", a); }
+        }
+
+        static void Send(Collider to, string message, Collider other)
+        {
+            if (!to.Live || !other.Live) return;
+            foreach (var mb in to.go.components.OfType<MonoBehaviour>().ToList())
+                Engine.Call(mb, message, other);
+        }
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
+        {
+            return colliders.Where(c => c.Live && (layerMask & (1 << c.go.layer)) != 0
+                && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+        }
+
+        public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask = AllLayers)
+        {
+            var hits = new Dictionary<Collider, RaycastHit>();
+            Vector3 dir = direction.normalized;
+            int steps = Math.Max(1, (int)Math.Ceiling(maxDistance / Math.Max(radius * 0.5f, 0.05f)));
+            for (int i = 0; i <= steps; i++)
+            {
+                float d = maxDistance * i / steps;
+                foreach (var c in OverlapSphere(origin + dir * d, radius, layerMask))
+                    if (!hits.ContainsKey(c)) hits[c] = new RaycastHit { collider = c, distance = d, point = c.ClosestPoint(origin + dir * d) };
+            }
+            return hits.Values.ToArray();
+        }
+    }
+}
