@@ -113,7 +113,27 @@ namespace Example
                     }
                 sb.AppendLine();
             }
+            foreach (var grid in go.GetComponentsInChildren<GridLayoutGroup>()) Grid(sb, grid);
             return sb.ToString().TrimEnd();
+        }
+
+        /// <summary>A grid's cells in rows: each cell's label or sprite and its open doors (&lt; ^ &gt; v), '.' where nothing shows.</summary>
+        static void Grid(StringBuilder sb, GridLayoutGroup grid)
+        {
+            var cells = grid.transform.Cast<Transform>().Where(t => t.gameObject.activeInHierarchy).Select(t =>
+            {
+                var image = t.GetComponent<Image>();
+                if (image != null && image.color.a == 0) return ".";
+                string label = t.GetComponentInChildren<Text>()?.text ?? "";
+                if (label == "" || label.StartsWith("x:")) label = label == "" ? image?.sprite?.name ?? "" : ".";
+                var doors = t.Cast<Transform>().Where(d => d.name.StartsWith("Door")).ToList();
+                string open = string.Concat(doors.Select((d, k) => d.gameObject.activeSelf ? "<^>v"[k % 4].ToString() : ""));
+                return label + (open.Length > 0 ? "[" + open + "]" : "");
+            }).ToList();
+            int columns = Math.Max(1, grid.constraintCount);
+            sb.AppendLine($"  {grid.name} grid, anchored at {((RectTransform)grid.transform).anchoredPosition}:");
+            for (int i = 0; i < cells.Count; i += columns)
+                sb.AppendLine("    " + string.Join(" ", cells.Skip(i).Take(columns).Select(c => c.PadRight(14))));
         }
 
         /// <summary>The active objects of every loaded scene as a tree, with positions.</summary>

@@ -90,16 +90,33 @@ namespace Example
             generator.Add<LevelDataGenerator>("gridSize", new IntVector2(6, 6), "specialRooms", limits, "specialRoomSensitivity", 2,
                 "roomDataRecievers", new[] { generator, minimap, debug });
 
+            Sound();
+            ScreenFade();
+            CameraRig();
+
+            var demo = UI("DemoNotification");
+            demo.Add<Text>().text = "Thanks for playing the demo!";
+            demo.Add<DemoNotification>();
+        }
+
+        public static SoundManager Sound()
+        {
             var sound = Obj("SoundManager");
             var sources = new[] { "PlayerSound", "PlayerSoundMinimal", "EnvSound", "EnemySound", "Music" }.Select(n => Obj(n, sound.transform).Audio()).ToArray();
             sources[4].loop = true;
-            sound.Add<SoundManager>("playerSound", sources[0], "playerSoundMinimal", sources[1], "environmentSound", sources[2], "enemySound", sources[3], "music", sources[4]);
+            return sound.Add<SoundManager>("playerSound", sources[0], "playerSoundMinimal", sources[1], "environmentSound", sources[2], "enemySound", sources[3], "music", sources[4]);
+        }
 
+        public static void ScreenFade()
+        {
             var fade = UI("ScreenFade");
             fade.Add<Canvas>();
             fade.Image("Fade").color = new Color(0, 0, 0, 1);
             fade.Add<ScreenFadeManager>();
+        }
 
+        public static CameraManager CameraRig()
+        {
             var rig = Obj("CameraRig");
             var camera = Obj("Main Camera", rig.transform, 0, 12, -8, tag: "MainCamera");
             camera.transform.localRotation = Quaternion.Euler(55, 0, 0);
@@ -109,11 +126,7 @@ namespace Example
             var main = Obj("CM Main", rig.transform).Add<CinemachineVirtualCamera>();
             var swing = Obj("CM Swing", rig.transform, active: false).Add<CinemachineVirtualCamera>("m_Priority", 0);
             var hit = Obj("CM Hit", rig.transform).Add<CinemachineVirtualCamera>("m_Priority", 0);
-            rig.Add<CameraManager>("mainCamera", main, "swingCamera", swing, "hitCamera", hit, "brain", brain);
-
-            var demo = UI("DemoNotification");
-            demo.Add<Text>().text = "Thanks for playing the demo!";
-            demo.Add<DemoNotification>();
+            return rig.Add<CameraManager>("mainCamera", main, "swingCamera", swing, "hitCamera", hit, "brain", brain);
         }
 
         static SceneField[] Fields(RoomType type) => Rooms.Where(r => r.type == type).Select(r => Field(r.scene)).ToArray();
@@ -124,7 +137,7 @@ namespace Example
         /// A 12 by 12 room: child 0 shows while the hero is inside, child 1 holds what reacts to the
         /// room. Door slots: Left -x, Forward +z, Right +x, Back -z, each facing into the room.
         /// </summary>
-        static void Room(RoomType type)
+        public static void Room(RoomType type)
         {
             var root = Obj("Room_" + type, tag: "Room");
             var trigger = root.Box(12, 4, 12, 2, true);
@@ -228,7 +241,7 @@ namespace Example
             }
         }
 
-        static Door Door(string name, Transform parent, float x, float z, float yaw)
+        public static Door Door(string name, Transform parent, float x, float z, float yaw)
         {
             var d = Obj(name, parent, x, 0, z).Turn(yaw);
             d.Box(2, 2.5f, 0.4f, 1.25f, cz: 0.4f).enabled = false;

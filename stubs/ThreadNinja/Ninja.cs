@@ -23,8 +23,10 @@ namespace CielaSpike
                     if (routine.Current == Ninja.JumpToUnity) return true;
                 return false;
             });
-            while (!worker.IsCompleted) yield return null;
-            if (worker.IsFaulted) throw worker.Exception.InnerException;
+            // The main thread goes on for one frame, then waits for the worker, so a run is repeatable.
+            yield return null;
+            try { worker.Wait(); }
+            catch (System.AggregateException e) { throw e.InnerException; }
             if (!worker.Result) yield break;
             while (routine.MoveNext())
                 if (routine.Current != Ninja.JumpBack) yield return routine.Current;

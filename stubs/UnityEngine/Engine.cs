@@ -140,17 +140,18 @@ namespace UnityEngine
             else if (!mb.enabled && mb.onEnabled) { mb.onEnabled = false; Call(mb, "OnDisable"); }
         }
 
-        static readonly Dictionary<(Type, string), MethodInfo> methodCache = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<string, Dictionary<Type, MethodInfo>> methodCache = new Dictionary<string, Dictionary<Type, MethodInfo>>();
 
         /// <summary>The message on the most derived class that declares it, private or public.</summary>
         internal static MethodInfo FindMessage(Type type, string name)
         {
-            if (methodCache.TryGetValue((type, name), out var found)) return found;
+            if (!methodCache.TryGetValue(name, out var byType)) methodCache[name] = byType = new Dictionary<Type, MethodInfo>();
+            if (byType.TryGetValue(type, out var found)) return found;
             MethodInfo m = null;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && m == null; t = t.BaseType)
                 m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                      .FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
-            return methodCache[(type, name)] = m;
+            return byType[type] = m;
         }
 
         internal static bool Call(MonoBehaviour mb, string name, object arg = null)

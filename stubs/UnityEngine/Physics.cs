@@ -28,6 +28,9 @@ namespace UnityEngine
         public Bounds bounds => BoundsAt(transform.position);
         public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
         internal bool Live => enabled && !destroyed && go.live && HasBox;
+        bool? moving;
+        /// <summary>Has a body of its own: a Rigidbody on it or above it, or a character controller.</summary>
+        internal bool Moving => moving ??= this is CharacterController || GetComponentInParent<Rigidbody>() != null;
     }
 
     public class BoxCollider : Collider
@@ -122,18 +125,29 @@ namespace UnityEngine
                 .Where(c => { var b = c.bounds; return b.Intersects(after) && !b.Intersects(before); }).ToList();
         }
 
-        /// <summary>After each fixed step: pairs with a trigger that start or stop overlapping.</summary>
+        /// <summary>
+        /// After each fixed step: pairs with a trigger that start or stop overlapping. As in Unity,
+        /// one side needs a Rigidbody or a CharacterController, and colliders of one body never pair.
+        /// </summary>
         internal static void Step()
         {
             var live = colliders.Where(c => c.Live).ToList();
-            var boxes = live.ToDictionary(c => c, c => c.bounds);
+            int n = live.Count;
+            var box = new Bounds?[n];
+            var root = new Transform[n];
+            for (int i = 0; i < n; i++) root[i] = live[i].transform.root;
+            Bounds Box(int k) => box[k] ??= live[k].bounds;
             var now = new List<(Collider, Collider)>();
-            foreach (var t in live.Where(c => c.isTrigger))
-                foreach (var o in live)
+            for (int i = 0; i < n; i++)
+            {
+                if (!live[i].Moving) continue;
+                for (int j = 0; j < n; j++)
                 {
-                    if (o == t || (o.isTrigger && o.id < t.id) || SameBody(o, t) || ignored.Contains(Key(o, t))) continue;
-                    if (boxes[t].Intersects(boxes[o])) now.Add((t, o));
+                    Collider a = live[i], b = live[j];
+                    if (i == j || !(a.isTrigger || b.isTrigger) || (b.Moving && j < i) || root[i] == root[j] || ignored.Contains(Key(a, b))) continue;
+                    if (Box(i).Intersects(Box(j))) now.Add(a.isTrigger ? (a, b) : (b, a));
                 }
+            }
             var before = new HashSet<(int, int)>(touching.Select(p => Key(p.a, p.b)));
             var after = new HashSet<(int, int)>(now.Select(p => Key(p.Item1, p.Item2)));
             var exits = touching.Where(p => !after.Contains(Key(p.a, p.b)) && p.a.Live && p.b.Live).ToList();

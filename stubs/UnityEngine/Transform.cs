@@ -8,9 +8,34 @@ namespace UnityEngine
     {
         internal Transform parentRef;
         internal readonly List<Transform> children = new List<Transform>();
-        public Vector3 localPosition { get; set; }
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
-        public Vector3 localScale { get; set; } = Vector3.one;
+        Vector3 localPos, worldPos, worldScale, localScl = Vector3.one;
+        Quaternion localRot = Quaternion.identity, worldRot;
+        bool dirty = true;
+        public Vector3 localPosition { get => localPos; set { localPos = value; MarkDirty(); } }
+        public Quaternion localRotation { get => localRot; set { localRot = value; MarkDirty(); } }
+        public Vector3 localScale { get => localScl; set { localScl = value; MarkDirty(); } }
+
+        /// <summary>The world values are cached; a dirty transform has only dirty children.</summary>
+        void MarkDirty()
+        {
+            if (dirty) return;
+            dirty = true;
+            foreach (var c in children) c.MarkDirty();
+        }
+
+        void Clean()
+        {
+            if (!dirty) return;
+            if (parentRef == null) { worldPos = localPos; worldRot = localRot; worldScale = localScl; }
+            else
+            {
+                parentRef.Clean();
+                worldScale = Vector3.Scale(parentRef.worldScale, localScl);
+                worldRot = parentRef.worldRot * localRot;
+                worldPos = parentRef.worldPos + parentRef.worldRot * Vector3.Scale(parentRef.worldScale, localPos);
+            }
+            dirty = false;
+        }
 
         internal virtual void CopyFrom(Transform old)
         {
@@ -19,6 +44,8 @@ namespace UnityEngine
             children.AddRange(old.children);
             foreach (var c in children) c.parentRef = this;
             if (parentRef != null) parentRef.children[parentRef.children.IndexOf(old)] = this;
+            dirty = false;
+            MarkDirty();
         }
 
         public Transform parent { get => parentRef; set => SetParent(value, true); }
@@ -33,6 +60,7 @@ namespace UnityEngine
             Vector3 pos = position; Quaternion rot = rotation;
             if (parentRef != null) parentRef.children.Remove(this);
             parentRef = newParent;
+            MarkDirty();
             if (newParent != null)
             {
                 newParent.children.Add(this);
@@ -44,15 +72,15 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get => parentRef == null ? localPosition : parentRef.TransformPoint(localPosition);
+            get { Clean(); return worldPos; }
             set => localPosition = parentRef == null ? value : parentRef.InverseTransformPoint(value);
         }
         public Quaternion rotation
         {
-            get => parentRef == null ? localRotation : parentRef.rotation * localRotation;
+            get { Clean(); return worldRot; }
             set => localRotation = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value;
         }
-        public Vector3 lossyScale => parentRef == null ? localScale : Vector3.Scale(parentRef.lossyScale, localScale);
+        public Vector3 lossyScale { get { Clean(); return worldScale; } }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;

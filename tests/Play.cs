@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using Example;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>Drives the start as a player would, in a fresh world for every test.</summary>
+public static class Play
+{
+    public static void Setup()
+    {
+        Host.Quiet = true;
+        Scenes.Setup();
+    }
+
+    public static void Do(params string[] commands)
+    {
+        foreach (var c in commands) Commands.Execute(c);
+    }
+
+    /// <summary>The menu, then a floor from the seed, with the hero standing in the start room.</summary>
+    public static void Floor(string seed)
+    {
+        Setup();
+        SceneManager.LoadScene(0);
+        Host.Frame();
+        if (seed != null) Do("type " + seed);
+        Do("press Start", "wait 11");
+    }
+
+    public static Player Hero => Player.GetPlayer();
+    public static void NoErrors() { if (Host.Errors.Count > 0) Xunit.Assert.Fail(string.Join("\n", Host.Errors)); }
+    public static T Field<T>(object target, string field) => (T)Host.Get(target, field);
+    public static bool Printed(string text) => Host.Lines.Any(l => l.Contains(text));
+    public static GameObject Find(string name) => Host.Find(name);
+    public static IEnumerable<T> All<T>() where T : Component => Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null);
+    public static Room RoomOf(RoomType type) => All<Room>().First(r => r.roomType == type);
+    public static RoomData[,] Grid => All<LevelRoomGenerator>().Single().roomData;
+
+    /// <summary>Sets the hero down in the room at a local spot, as a room warp would, and lets it walk in.</summary>
+    public static void Enter(Room room, float x = 0, float z = 0)
+    {
+        Hero.transform.position = room.transform.TransformPoint(new Vector3(x, 0, z));
+        Host.Run(2);
+    }
+
+    /// <summary>The first door of the room that leads somewhere: its teleport has a target.</summary>
+    public static Door OpenDoor(Room room) => room.doors.GetDoorArray().First(d => d != null && Field<Transform>(d.GetComponentInChildren<TeleportVolume>(true), "targetPosition") != null);
+}
+
+/// <summary>A listener that writes down what it hears.</summary>
+public class Recorder : MonoBehaviour, IDamageable, IHealable, IListenToInventory, IReactToRoom, IRecieveLevelData
+{
+    public List<string> Log = new List<string>();
+    public RoomData[,] Floor;
+    public string Seed;
+
+    public void OnDamaged(DamageInfo _damageInfo) => Log.Add("damaged " + _damageInfo.MinHP);
+    public void OnDeath() => Log.Add("death");
+    public void OnHealed(float _minhp, float _maxhp) => Log.Add($"healed {_minhp}/{_maxhp}");
+    public void OnKeyCountChange(int _keyCount) => Log.Add("keys " + _keyCount);
+    public void OnCoinCountChange(int _coinCount) => Log.Add("coins " + _coinCount);
+    public void OnRetrievePowerup(Powerup_Data _data, bool _fromSave) => Log.Add("powerup " + _data.name);
+    public void OnRoomLoaded(Room _room, System.Random _rnd) { }
+    public void OnRoomEvent(E.RoomEvent _event, IntVector2 _gridPos) => Log.Add(_event.ToString());
+    public void OnDataGenerated(RoomData[,] _roomData, System.Random _rnd, string _seed, IntVector2 _startLocation) { Floor = _roomData; Seed = _seed; }
+}
