@@ -14,7 +14,7 @@ namespace Example
         {
             Scenes.Setup();
             SceneManager.LoadScene(0);
-            Host.Frame();
+            Host.Run(0.1f);
             string line;
             while ((line = Console.ReadLine()) != null)
             {

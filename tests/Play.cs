@@ -19,11 +19,16 @@ public static class Play
     }
 
     /// <summary>The menu, then a floor from the seed, with the hero standing in the start room.</summary>
+    public static void Menu(bool fresh = true)
+    {
+        if (fresh) Setup();
+        SceneManager.LoadScene(0);
+        Host.Run(0.1f);
+    }
+
     public static void Floor(string seed)
     {
-        Setup();
-        SceneManager.LoadScene(0);
-        Host.Frame();
+        Menu();
         if (seed != null) Do("type " + seed);
         Do("press Start", "wait 11");
     }
@@ -64,4 +69,34 @@ public class Recorder : MonoBehaviour, IDamageable, IHealable, IListenToInventor
     public void OnRoomLoaded(Room _room, System.Random _rnd) { }
     public void OnRoomEvent(E.RoomEvent _event, IntVector2 _gridPos) => Log.Add(_event.ToString());
     public void OnDataGenerated(RoomData[,] _roomData, System.Random _rnd, string _seed, IntVector2 _startLocation) { Floor = _roomData; Seed = _seed; }
+}
+
+public static class Walking
+{
+    /// <summary>Holds the stick toward the point until the hero is near it, or the time is up.</summary>
+    public static void WalkTo(Vector3 target, float seconds = 4, float near = 0.3f)
+    {
+        for (int i = 0; i < seconds * 60; i += 6)
+        {
+            Vector3 d = target - Play.Hero.transform.position;
+            d.y = 0;
+            if (d.magnitude < near) break;
+            d = d.normalized;
+            Play.Do($"stick {d.x.ToString(System.Globalization.CultureInfo.InvariantCulture)} {d.z.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+            Host.Run(0.1f);
+        }
+        Play.Do("stick 0 0", "wait 0.5");
+    }
+
+    /// <summary>Walks into the door until a warp takes the hero out of the room, then lets it walk in.</summary>
+    public static Room GoThrough(Door door)
+    {
+        Room from = door.GetComponentInParent<Room>();
+        WalkTo(door.transform.position - door.transform.forward, 3);
+        Vector3 d = -door.transform.forward;
+        Play.Do($"stick {d.x.ToString(System.Globalization.CultureInfo.InvariantCulture)} {d.z.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
+        for (int i = 0; i < 180 && Vector3.Distance(Play.Hero.transform.position, from.transform.position) < 10; i++) Host.Frame();
+        Play.Do("stick 0 0", "wait 3");
+        return Play.All<Room>().OrderBy(r => Vector3.Distance(r.transform.position, Play.Hero.transform.position)).First();
+    }
 }

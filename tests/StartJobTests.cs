@@ -1,0 +1,162 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Jobs 1 to 8, each from the start's own scenes and prefabs.</summary>
+public class StartJobTests
+{
+    static string[] DebugGrid() =>
+        Play.Find("GenerationDebug").GetComponentsInChildren<DrawGenerationDebugData>().Select(d => d.text.text + string.Concat(d.doorImages.Select(i => i.gameObject.activeSelf ? 1 : 0))).ToArray();
+
+    [Fact]
+    public void StartMenuStoresTheSeedUpperCaseFadesAndLoadsTheDungeon()
+    {
+        Play.Setup();
+        PlayerPrefs.SetInt("SoundDisabled", 1);
+        Play.Menu(false);
+        Assert.Equal(0, AudioListener.volume);
+        Play.Do("type abc", "press Start", "wait 1");
+        Assert.Equal("ABC", PlayerPrefs.GetString("Seed"));
+        var fade = Play.Find("Fade").GetComponent<Image>();
+        Assert.True(fade.enabled && fade.color.a > 0.3f && fade.color.a < 1);
+        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Play.Do("wait 1");
+        Assert.Equal("Dungeon", SceneManager.GetActiveScene().name);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void MuteSwitchesAllSoundOffAndOnAndIsRemembered()
+    {
+        Play.Menu();
+        Play.Do("press Mute");
+        Assert.Equal(0, AudioListener.volume);
+        Assert.Equal("SoundOff", Play.Find("Mute").GetComponent<Image>().sprite.name);
+        Play.Do("press Start", "wait 3");
+        Assert.Equal(0, AudioListener.volume);
+        Assert.False(Play.Printed("[sound]"));
+        SceneManager.LoadScene(0);
+        Host.Run(0.1f);
+        Assert.Equal(0, AudioListener.volume);
+        Play.Do("press Mute");
+        Assert.Equal((1f, 0), (AudioListener.volume, PlayerPrefs.GetInt("SoundDisabled")));
+    }
+
+    [Fact]
+    public void FloorFollowsTheRulesAndRepeatsForTheSameSeed()
+    {
+        Play.Floor("abc");
+        var grid = Play.Grid;
+        var cells = grid.Cast<RoomData>().ToList();
+        var start = cells.Single(c => c.roomType == RoomType.Start).location;
+        var boss = cells.Single(c => c.roomType == RoomType.Boss).location;
+        Assert.True(start.x == 0 || start.y == 0 || start.x == 5 || start.y == 5);
+        Assert.True(IntVector2.Distance(start, boss) >= 3);
+        Assert.All(cells.Where(c => c.roomType != RoomType.Empty), c => Assert.True(c.HasDoors()));
+        Assert.All(cells, c => Assert.True(c.roomType != RoomType.Empty || !c.HasDoors()));
+        Assert.True(cells.Count(c => c.roomType == RoomType.Treasure) == 1);
+        var first = DebugGrid();
+        Assert.Contains("Start", first.Select(s => s.TrimEnd('0', '1')));
+
+        Play.Floor("abc");
+        Assert.Equal(first, DebugGrid());
+        Play.Floor(null);
+        Assert.Equal(8, PlayerPrefs.GetString("Seed").Length);
+        Assert.NotEqual(first, DebugGrid());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void FloorIsBuiltOneRoomSceneACellWithDoorsFittedLinkedAndTyped()
+    {
+        Play.Floor("abc");
+        var grid = Play.Grid;
+        var rooms = Play.All<Room>().ToList();
+        Assert.Equal(grid.Cast<RoomData>().Count(c => c.roomType != RoomType.Empty), rooms.Count);
+        Assert.Equal(rooms.Count, SceneManager.sceneCount - 1);
+        foreach (var room in rooms)
+        {
+            var data = grid[room.gridY, room.gridX];
+            Assert.Equal(data.roomType, room.roomType);
+            Assert.Equal(new Vector3(room.gridX - 5, 0, -room.gridY) * 30, room.transform.position);
+            for (int k = 0; k < 4; k++)
+            {
+                var door = room.doors.GetDoor(k);
+                bool wall = door.transform.Find("Wall").gameObject.activeSelf;
+                var neighbour = data.doors[k] ? rooms.Single(r => r.gridX == room.gridX + (k == 0 ? -1 : k == 2 ? 1 : 0) && r.gridY == room.gridY + (k == 1 ? -1 : k == 3 ? 1 : 0)) : null;
+                if (neighbour == null) { Assert.True(wall); continue; }
+                Assert.Equal(neighbour.roomType == RoomType.Secret, wall);
+                Assert.Equal(neighbour.roomType == RoomType.Treasure, door.tag == "Interactable");
+                var target = Play.Field<Transform>(door.GetComponentInChildren<TeleportVolume>(true), "targetPosition");
+                Assert.Same(neighbour.doors.GetDoorOpposite(k).center, target);
+                if (neighbour.roomType == RoomType.Boss)
+                {
+                    Assert.Equal(Color.red.r, door.GetComponentInChildren<SpriteRenderer>(true).color.r);
+                    Assert.Equal("material_BossDoor", door.GetComponentInChildren<MeshRenderer>(true).material.name);
+                }
+            }
+        }
+        Assert.Null(Play.Find("Splash"));
+        Assert.Equal(36, Play.All<LevelRoomGenerator>().Single().GetComponentInChildren<Slider>(true)?.value ?? 36);
+        Assert.Equal(Vector3.zero, Play.Hero.transform.position);
+        Assert.Equal("Landing", Play.Hero.GetComponentInChildren<Animator>().state);
+        Assert.True(Play.Printed("[sound] PlayerSoundMinimal: playerFallStep"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void MinimapLightsTheRoomEnteredShowsItsNeighboursAndCentresOnIt()
+    {
+        Play.Floor("abc");
+        var map = Play.Find("MiniMap");
+        var cells = map.transform.Find("Grid").GetComponentsInChildren<DrawGenerationDebugData>();
+        var startRoom = Play.RoomOf(RoomType.Start);
+        Image Cell(Room r) => cells[r.gridY * 6 + r.gridX].image;
+        Assert.Equal(Color.white, Cell(startRoom).color);
+        Assert.Equal("sprite_MinimapIconStart", Cell(startRoom).sprite.name);
+        var next = Walking.GoThrough(Play.OpenDoor(startRoom));
+        Assert.NotSame(startRoom, next);
+        Assert.Equal(Color.white, Cell(next).color);
+        var grid = Play.Grid;
+        for (int k = 0; k < 4; k++)
+            if (grid[next.gridY, next.gridX].doors[k])
+            {
+                int x = next.gridX + (k == 0 ? -1 : k == 2 ? 1 : 0), y = next.gridY + (k == 1 ? -1 : k == 3 ? 1 : 0);
+                Assert.NotEqual(0, cells[y * 6 + x].image.color.a);
+            }
+        var anchor = ((RectTransform)map.transform.Find("Grid")).anchoredPosition;
+        Assert.Equal(new Vector2(20 * -(next.gridX + 1) + 10, 20 * (next.gridY + 1) - 10), anchor);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void JoystickMovesAndTurnsTheHeroRollDodgesAndIdleAnimationsPlay()
+    {
+        Play.Floor("abc");
+        var hero = Play.Hero;
+        Play.Do("stick 1 0", "wait 0.1");
+        float early = hero.transform.position.x;
+        Play.Do("wait 0.2");
+        Assert.True(hero.transform.position.x - early > 0.5f);
+        Assert.True(Vector3.Dot(hero.transform.forward, Vector3.right) > 0.99f);
+        Play.Do("stick 0 0", "wait 0.05");
+        float released = hero.transform.position.x;
+        Play.Do("wait 1");
+        Assert.True(hero.transform.position.x > released);
+        float rest = hero.transform.position.x;
+        Play.Do("wait 1");
+        Assert.Equal(rest, hero.transform.position.x);
+
+        Play.Do("press Roll", "wait 0.1");
+        Assert.True(hero.Stats.Invulnerable);
+        Assert.Equal("Roll", hero.GetComponentInChildren<Animator>().state);
+        Play.Do("wait 1");
+        Assert.False(hero.Stats.Invulnerable);
+        Assert.InRange(hero.transform.position.x - rest, 2.5f, 3f);
+        Play.Do("wait 30");
+        Assert.StartsWith("Bored", hero.GetComponentInChildren<Animator>().state);
+        Play.NoErrors();
+    }
+}
