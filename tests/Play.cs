@@ -92,7 +92,7 @@ public static class Walking
     public static Room GoThrough(Door door)
     {
         Room from = door.GetComponentInParent<Room>();
-        WalkTo(door.transform.position - door.transform.forward, 3);
+        WalkTo(door.transform.position + door.transform.forward * 1.5f, 3);
         Vector3 d = -door.transform.forward;
         Play.Do($"stick {d.x.ToString(System.Globalization.CultureInfo.InvariantCulture)} {d.z.ToString(System.Globalization.CultureInfo.InvariantCulture)}");
         for (int i = 0; i < 180 && Vector3.Distance(Play.Hero.transform.position, from.transform.position) < 10; i++) Host.Frame();

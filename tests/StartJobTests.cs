@@ -160,3 +160,71 @@ public class StartJobTests
         Play.NoErrors();
     }
 }
+
+public class CombatJobTests
+{
+    static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => d.transform.Find("Wall").gameObject.activeSelf == false)
+        .All(d => d.transform.Find("Collision").gameObject.activeSelf);
+
+    [Fact]
+    public void SwordSnapsToTheEnemyInFrontHitsEnemiesOnlyAndShakesTheCamera()
+    {
+        Play.Floor("abc");
+        var battle = Walking.GoThrough(Play.OpenDoor(Play.RoomOf(RoomType.Start)));
+        Assert.Equal(RoomType.Battle, battle.roomType);
+        Play.Do("wait 4");
+        var knight = Play.All<Enemy_EvilKnight>().First(k => k.gameObject.activeInHierarchy);
+        var hero = Play.Hero;
+        for (int i = 0; i < 120 && Vector3.Distance(knight.transform.position, hero.transform.position) > 1.3f; i++) Host.Frame();
+        hero.transform.rotation = Quaternion.LookRotation(hero.transform.position - knight.transform.position);
+        float heroHealth = hero.Stats.MinHP;
+        Play.Do("press Attack", "wait 0.05");
+        Assert.True(Play.Find("CM Swing").activeSelf);
+        Assert.Equal(200, Play.Find("CM Swing").GetComponent<Cinemachine.CinemachineVirtualCamera>().Priority);
+        Vector3 toKnight = (knight.transform.position - hero.transform.position).normalized;
+        Assert.True(Vector3.Dot(hero.transform.forward, toKnight) > 0.9f);
+        Play.Do("wait 0.1");
+        Assert.Equal(2, knight.GetComponent<Stats>().MinHP);
+        Assert.Equal(200, Play.Find("CM Hit").GetComponent<Cinemachine.CinemachineVirtualCamera>().Priority);
+        Assert.Equal(heroHealth, hero.Stats.MinHP);
+        Play.Do("wait 1");
+        Assert.Null(Play.Find("CM Swing"));
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void DoorsWarpTheHeroInBattlesCloseThemUntilEveryEnemyIsDeadAndClearedRoomsStayOpen()
+    {
+        Play.Floor("abc");
+        var start = Play.RoomOf(RoomType.Start);
+        var door = Play.OpenDoor(start);
+        var battle = Walking.GoThrough(door);
+        var hero = Play.Hero;
+        Assert.True(Vector3.Distance(hero.transform.position, battle.transform.position) < 4, hero.transform.position + " " + battle.transform.position);
+        Assert.True(Closed(battle));
+        Assert.True(Play.Printed("[sound] EnvSound: doorClose") && Play.Printed("[sound] Music: battleMusic"));
+        Assert.False(start.transform.GetChild(0).gameObject.activeSelf);
+        Assert.True(battle.transform.GetChild(0).gameObject.activeSelf);
+
+        Play.Do("wait 4");
+        Assert.Equal(2, Play.All<EnemyBase>().Count(e => e.gameObject.activeInHierarchy));
+        Assert.True(Play.Printed("[sound] EnvSound: sound_endspawn"));
+        var back = battle.doors.GetClosestDoor(hero.transform.position);
+        Walking.WalkTo(back.transform.position - back.transform.forward * 0.2f, 2);
+        Assert.True(Vector3.Distance(hero.transform.position, battle.transform.position) < 6);
+
+        Play.Do("key 1", "wait 0.5");
+        Assert.True(Play.Printed("[sound] EnvSound: onRoomClear"));
+        Assert.True(Closed(battle));
+        Play.Do("wait 1");
+        Assert.False(battle.doors.GetDoorArray().Any(d => d.transform.Find("Collision").gameObject.activeSelf));
+        Assert.True(Play.Find("ClearedBanner") != null);
+        Assert.Equal("idleMusic", Play.Find("Music").GetComponent<AudioSource>().clip.name);
+
+        var returned = Walking.GoThrough(battle.doors.GetClosestDoor(hero.transform.position));
+        Assert.Same(start, returned);
+        Walking.GoThrough(Play.OpenDoor(start));
+        Assert.False(Closed(battle));
+        Play.NoErrors();
+    }
+}

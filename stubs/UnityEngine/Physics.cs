@@ -66,7 +66,7 @@ namespace UnityEngine
         public Transform transform => collider.transform;
     }
 
-    /// <summary>Moves on a flat floor at height 0 and is stopped by solid colliders, which it reports as hits.</summary>
+    /// <summary>Moves on a flat floor at height 0 and is stopped by solid colliders on its way, which it reports as hits.</summary>
     public class CharacterController : Collider
     {
         public float radius = 0.5f;
@@ -120,7 +120,10 @@ namespace UnityEngine
 
         internal static List<Collider> Blocking(CharacterController mover, Vector3 from, Vector3 to)
         {
-            Bounds before = mover.BoundsAt(from), after = mover.BoundsAt(to);
+            Bounds before = mover.BoundsAt(from), end = mover.BoundsAt(to);
+            Vector3 min = new Vector3(Math.Min(before.min.x, end.min.x), Math.Min(before.min.y, end.min.y), Math.Min(before.min.z, end.min.z));
+            Vector3 max = new Vector3(Math.Max(before.max.x, end.max.x), Math.Max(before.max.y, end.max.y), Math.Max(before.max.z, end.max.z));
+            var after = new Bounds((min + max) * 0.5f, max - min);
             return colliders.Where(c => c.Live && !c.isTrigger && c != mover && !SameBody(c, mover) && !ignored.Contains(Key(c, mover)))
                 .Where(c => { var b = c.bounds; return b.Intersects(after) && !b.Intersects(before); }).ToList();
         }
