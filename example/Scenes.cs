@@ -87,7 +87,7 @@ namespace Example
             generator.Add<LevelRoomGenerator>("spawnDistance", 30f, "globalRoomListeners", new[] { minimap },
                 "start", Fields(RoomType.Start), "battle", Fields(RoomType.Battle), "boss", Fields(RoomType.Boss), "gauntlet", Fields(RoomType.Gauntlet),
                 "secret", Fields(RoomType.Secret), "treasure", Fields(RoomType.Treasure), "shop", Fields(RoomType.Shop));
-            generator.Add<LevelDataGenerator>("gridSize", new IntVector2(6, 6), "specialRooms", limits, "specialRoomSensitivity", 2,
+            generator.Add<LevelDataGenerator>("gridSize", new IntVector2(7, 7), "specialRooms", limits, "specialRoomSensitivity", 2,
                 "roomDataRecievers", new[] { generator, minimap, debug });
 
             Sound();

@@ -177,7 +177,7 @@ public class EngineTests
             {
                 log = Obj("Receiver").Add<Recorder>();
                 var limits = new[] { new LevelDataGenerator.SpecialRoomLimit { type = RoomType.Treasure, minSegments = 1, maxSegments = 1 } }.ToList();
-                Obj("Generator").Add<LevelDataGenerator>("gridSize", new IntVector2(6, 6), "specialRooms", limits, "roomDataRecievers", new[] { log.gameObject });
+                Obj("Generator").Add<LevelDataGenerator>("gridSize", new IntVector2(7, 7), "specialRooms", limits, "roomDataRecievers", new[] { log.gameObject });
             });
             for (int i = 0; i < 300 && log.Floor == null; i++) Host.Frame();
             Play.NoErrors();

@@ -52,7 +52,7 @@ public class StartJobTests
         var cells = grid.Cast<RoomData>().ToList();
         var start = cells.Single(c => c.roomType == RoomType.Start).location;
         var boss = cells.Single(c => c.roomType == RoomType.Boss).location;
-        Assert.True(start.x == 0 || start.y == 0 || start.x == 5 || start.y == 5);
+        Assert.True(start.x == 0 || start.y == 0 || start.x == 6 || start.y == 6);
         Assert.True(IntVector2.Distance(start, boss) >= 3);
         Assert.All(cells.Where(c => c.roomType != RoomType.Empty), c => Assert.True(c.HasDoors()));
         Assert.All(cells, c => Assert.True(c.roomType != RoomType.Empty || !c.HasDoors()));
@@ -71,16 +71,22 @@ public class StartJobTests
     [Fact]
     public void FloorIsBuiltOneRoomSceneACellWithDoorsFittedLinkedAndTyped()
     {
-        Play.Floor("abc");
+        Play.Menu();
+        Play.Do("type abc", "press Start", "wait 4");
+        var slider = Play.Find("Progress").GetComponent<Slider>();
+        Assert.Equal(49, slider.maxValue);
+        Assert.InRange(slider.value, 1, 48);
+        Play.Do("wait 7");
         var grid = Play.Grid;
         var rooms = Play.All<Room>().ToList();
+        var start = rooms.Single(r => r.roomType == RoomType.Start);
         Assert.Equal(grid.Cast<RoomData>().Count(c => c.roomType != RoomType.Empty), rooms.Count);
         Assert.Equal(rooms.Count, SceneManager.sceneCount - 1);
         foreach (var room in rooms)
         {
             var data = grid[room.gridY, room.gridX];
             Assert.Equal(data.roomType, room.roomType);
-            Assert.Equal(new Vector3(room.gridX - 5, 0, -room.gridY) * 30, room.transform.position);
+            Assert.Equal(new Vector3(room.gridX - start.gridX, 0, start.gridY - room.gridY) * 30, room.transform.position);
             for (int k = 0; k < 4; k++)
             {
                 var door = room.doors.GetDoor(k);
@@ -99,7 +105,7 @@ public class StartJobTests
             }
         }
         Assert.Null(Play.Find("Splash"));
-        Assert.Equal(36, Play.All<LevelRoomGenerator>().Single().GetComponentInChildren<Slider>(true)?.value ?? 36);
+        
         Assert.Equal(Vector3.zero, Play.Hero.transform.position);
         Assert.Equal("Landing", Play.Hero.GetComponentInChildren<Animator>().state);
         Assert.True(Play.Printed("[sound] PlayerSoundMinimal: playerFallStep"));
@@ -113,7 +119,7 @@ public class StartJobTests
         var map = Play.Find("MiniMap");
         var cells = map.transform.Find("Grid").GetComponentsInChildren<DrawGenerationDebugData>();
         var startRoom = Play.RoomOf(RoomType.Start);
-        Image Cell(Room r) => cells[r.gridY * 6 + r.gridX].image;
+        Image Cell(Room r) => cells[r.gridY * 7 + r.gridX].image;
         Assert.Equal(Color.white, Cell(startRoom).color);
         Assert.Equal("sprite_MinimapIconStart", Cell(startRoom).sprite.name);
         var next = Walking.GoThrough(Play.OpenDoor(startRoom));
@@ -124,7 +130,7 @@ public class StartJobTests
             if (grid[next.gridY, next.gridX].doors[k])
             {
                 int x = next.gridX + (k == 0 ? -1 : k == 2 ? 1 : 0), y = next.gridY + (k == 1 ? -1 : k == 3 ? 1 : 0);
-                Assert.NotEqual(0, cells[y * 6 + x].image.color.a);
+                Assert.NotEqual(0, cells[y * 7 + x].image.color.a);
             }
         var anchor = ((RectTransform)map.transform.Find("Grid")).anchoredPosition;
         Assert.Equal(new Vector2(20 * -(next.gridX + 1) + 10, 20 * (next.gridY + 1) - 10), anchor);
