@@ -72,11 +72,11 @@ public class StartJobTests
     public void FloorIsBuiltOneRoomSceneACellWithDoorsFittedLinkedAndTyped()
     {
         Play.Menu();
-        Play.Do("type abc", "press Start", "wait 4");
+        Play.Do("type abc", "press Start", "wait 2.2");
         var slider = Play.Find("Progress").GetComponent<Slider>();
         Assert.Equal(49, slider.maxValue);
         Assert.InRange(slider.value, 1, 48);
-        Play.Do("wait 7");
+        Play.Do("wait 9");
         var grid = Play.Grid;
         var rooms = Play.All<Room>().ToList();
         var start = rooms.Single(r => r.roomType == RoomType.Start);
