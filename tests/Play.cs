@@ -34,6 +34,13 @@ public static class Play
     }
 
     public static Player Hero => Player.GetPlayer();
+
+    /// <summary>Runs frames until the condition holds, for at most the given seconds.</summary>
+    public static bool Until(System.Func<bool> condition, float seconds = 5)
+    {
+        for (int i = 0; i < seconds * 60 && !condition(); i++) Host.Frame();
+        return condition();
+    }
     public static void NoErrors() { if (Host.Errors.Count > 0) Xunit.Assert.Fail(string.Join("\n", Host.Errors)); }
     public static T Field<T>(object target, string field) => (T)Host.Get(target, field);
     public static bool Printed(string text) => Host.Lines.Any(l => l.Contains(text));
@@ -42,11 +49,11 @@ public static class Play
     public static Room RoomOf(RoomType type) => All<Room>().First(r => r.roomType == type);
     public static RoomData[,] Grid => All<LevelRoomGenerator>().Single().roomData;
 
-    /// <summary>Sets the hero down in the room at a local spot, as a room warp would, and lets it walk in.</summary>
-    public static void Enter(Room room, float x = 0, float z = 0)
+    /// <summary>Warps the hero to a linked door of the room, as its neighbour's teleport would, and lets it walk in.</summary>
+    public static void Enter(Room room, float seconds = 4)
     {
-        Hero.transform.position = room.transform.TransformPoint(new Vector3(x, 0, z));
-        Host.Run(2);
+        Hero.Warp(OpenDoor(room).center.position, true);
+        Host.Run(seconds);
     }
 
     /// <summary>The first door of the room that leads somewhere: its teleport has a target.</summary>
