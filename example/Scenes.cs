@@ -198,7 +198,7 @@ namespace Example
                     break;
                 case RoomType.Treasure:
                     Prefabs.PowerupItem("Powerup", o, 0).transform.localPosition = new Vector3(0, 0, 1);
-                    Chest(o, 0, 3.5f);
+                    Chest(o, 3, 3);
                     break;
                 case RoomType.Secret:
                     var random = Obj("RandomObjects", o);

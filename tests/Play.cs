@@ -49,15 +49,15 @@ public static class Play
     public static Room RoomOf(RoomType type) => All<Room>().First(r => r.roomType == type);
     public static RoomData[,] Grid => All<LevelRoomGenerator>().Single().roomData;
 
-    /// <summary>Warps the hero to a linked door of the room, as its neighbour's teleport would, and lets it walk in.</summary>
+    /// <summary>Sets the hero down at a linked door of the room, where a warp ends, and lets it walk in.</summary>
     public static void Enter(Room room, float seconds = 4)
     {
-        Hero.Warp(OpenDoor(room).center.position, true);
+        Hero.transform.position = OpenDoor(room).center.position;
         Host.Run(seconds);
     }
 
     /// <summary>The first door of the room that leads somewhere: its teleport has a target.</summary>
-    public static Door OpenDoor(Room room) => room.doors.GetDoorArray().First(d => d != null && Field<Transform>(d.GetComponentInChildren<TeleportVolume>(true), "targetPosition") != null);
+    public static Door OpenDoor(Room room) => room.doors.GetDoorArray().First(d => d != null && d.tag != "Interactable" && Field<Transform>(d.GetComponentInChildren<TeleportVolume>(true), "targetPosition") != null);
 }
 
 /// <summary>A listener that writes down what it hears.</summary>

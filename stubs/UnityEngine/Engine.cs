@@ -194,6 +194,7 @@ namespace UnityEngine
         internal static void Frame()
         {
             frame++;
+            Input.BeginFrame();
             float dt = 1f / 60f;
             Time.unscaledDeltaTime = dt;
             Time.time += dt * Time.timeScale;
@@ -215,7 +216,6 @@ namespace UnityEngine
             ResumeCoroutines();
             EndOfFrame();
             SceneManagement.SceneManager.EndOfFrame();
-            Input.EndOfFrame();
             Time.frameCount++;
         }
 

@@ -89,7 +89,7 @@ namespace UnityEngine
     {
         internal static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        internal static void EndOfFrame() { down = pressed; pressed = new HashSet<KeyCode>(); }
+        internal static void BeginFrame() { down = pressed; pressed = new HashSet<KeyCode>(); }
     }
 
     public static class Application
