@@ -242,12 +242,12 @@ namespace Example
             pause.Add<Player_HideOnPause>("showOnPause", true);
             UI("Resume", pause.transform).Button(player, "PauseGame", false);
 
-            var gameOver = UI("GameOverMenu", root.transform, false);
-            gameOver.Add<CanvasGroup>();
+            var gameOver = UI("GameOverMenu", root.transform);
+            gameOver.Add<CanvasGroup>("alpha", 0f, "interactable", false, "blocksRaycasts", false);
             var seed = UI("Seed", gameOver.transform).Add<TextMeshProUGUI>();
             var menu = gameOver.Add<Player_GameOverMenu>("seedText", seed);
-            UI("Restart", gameOver.transform).Button(menu, "Restart");
-            UI("MainMenu", gameOver.transform).Button(menu, "LoadMainMenu");
+            UI("Restart", gameOver.transform).Button(menu, "Restart").interactable = false;
+            UI("MainMenu", gameOver.transform).Button(menu, "LoadMainMenu").interactable = false;
 
             var deathCamera = Obj("DeathCamera", root.transform, 0, 4, -4);
             deathCamera.Add<CinemachineVirtualCamera>("m_Priority", 0);
