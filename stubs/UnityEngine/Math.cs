@@ -220,6 +220,7 @@ namespace UnityEngine
         public Vector3 max => center + extents;
         public Vector3 ClosestPoint(Vector3 p) => new Vector3(Mathf.Clamp(p.x, min.x, max.x), Mathf.Clamp(p.y, min.y, max.y), Mathf.Clamp(p.z, min.z, max.z));
         public bool Intersects(Bounds o) => min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y && min.z <= o.max.z && max.z >= o.min.z;
+        public override string ToString() => $"Center: {center}, Extents: {extents}";
     }
 
     [Serializable]
