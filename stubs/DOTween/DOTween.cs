@@ -15,8 +15,6 @@ namespace DG.Tweening
         internal bool playing = true;
 
         public bool IsPlaying() => playing;
-        public bool IsActive() => playing;
-        public void Kill(bool complete = false) { if (complete && playing) apply(1); playing = false; }
         public float ElapsedPercentage(bool includeLoops = true) => duration > 0 ? Math.Min(1, elapsed / duration) : 1;
     }
 

@@ -25,7 +25,6 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdLeavingApplication;
         public InterstitialAd(string adUnitId) { }
         public void LoadAd(AdRequest request) { }
-        public bool IsLoaded() => false;
         public void Show() => Host.Print("[ads] AdMob: no ad loaded");
         public void Destroy() { }
     }

@@ -15,7 +15,6 @@ namespace UnityEngine.AI
         public Vector3 velocity { get; private set; }
         public float remainingDistance { get; private set; }
         public Vector3 nextPosition => transform.position;
-        public bool hasPathToDestination => hasPath;
 
         Vector3 Flat(Vector3 p) => new Vector3(p.x, transform.position.y, p.z);
 

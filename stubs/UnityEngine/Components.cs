@@ -141,11 +141,8 @@ namespace UnityEngine
         [NonSerialized] public string state = "";
         public void SetFloat(string n, float v) => parameters[n] = v;
         public void SetBool(string n, bool v) => parameters[n] = v;
-        public float GetFloat(string n) => parameters.TryGetValue(n, out var v) && v is float f ? f : 0;
-        public bool GetBool(string n) => parameters.TryGetValue(n, out var v) && v is bool b && b;
         public void CrossFade(string stateName, float transitionDuration) => state = stateName;
         public void PlayInFixedTime(string stateName) => state = stateName;
-        public void Play(string stateName) => state = stateName;
     }
 
     public class ParticleSystem : Component

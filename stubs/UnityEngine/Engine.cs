@@ -216,7 +216,6 @@ namespace UnityEngine
             ResumeCoroutines();
             EndOfFrame();
             SceneManagement.SceneManager.EndOfFrame();
-            Time.frameCount++;
         }
 
         internal static void EndOfFrame()

@@ -33,7 +33,6 @@ namespace UnityEngine
         public static Vector3 up => new Vector3(0, 1, 0);
         public static Vector3 down => new Vector3(0, -1, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public static Vector3 back => new Vector3(0, 0, -1);
         public static Vector3 right => new Vector3(1, 0, 0);
         public static Vector3 negativeInfinity => new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
         public float sqrMagnitude => x * x + y * y + z * z;
@@ -173,7 +172,6 @@ namespace UnityEngine
         public static Color cyan => new Color(0, 1, 1, 1);
         public static Color magenta => new Color(1, 0, 1, 1);
         public static Color blue => new Color(0, 0, 1, 1);
-        public static Color clear => new Color(0, 0, 0, 0);
         public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);
@@ -233,8 +231,6 @@ namespace UnityEngine
 
         /// <summary>Unity's built-in layers, then the project's from ProjectSettings/TagManager.json.</summary>
         public static int NameToLayer(string layerName) => Array.IndexOf(Engine.Layers, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < Engine.Layers.Length ? Engine.Layers[layer] : "";
-        public static int GetMask(params string[] names) { int m = 0; foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
     }
 
     public static class Mathf
@@ -264,7 +260,6 @@ namespace UnityEngine
         public static void InitState(int seed) { rnd = new System.Random(seed); }
         public static int Range(int min, int max) => max <= min ? min : rnd.Next(min, max);
         public static float Range(float min, float max) => min + (float)rnd.NextDouble() * (max - min);
-        public static float value => (float)rnd.NextDouble();
         public static Vector3 insideUnitSphere
         {
             get

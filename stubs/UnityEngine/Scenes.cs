@@ -9,7 +9,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1 : 0;
     }
 }
 
@@ -22,7 +21,6 @@ namespace UnityEngine.SceneManagement
         internal int handle;
         public string name { get; internal set; }
         public int buildIndex { get; internal set; }
-        public bool isLoaded { get { int h = handle; return SceneManager.loaded.Any(s => s.handle == h); } }
         public bool IsValid() => handle != 0;
         public GameObject[] GetRootGameObjects()
         {
@@ -45,10 +43,8 @@ namespace UnityEngine.SceneManagement
         internal static Scene Kept => keptScene;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCountInBuildSettings => registered.Count;
         public static int sceneCount => loaded.Count;
         public static Scene GetActiveScene() => active;
-        public static Scene GetSceneAt(int index) => loaded[index];
 
         internal static void Reset()
         {

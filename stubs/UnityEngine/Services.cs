@@ -14,8 +14,7 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
-        internal static void Reset() { deltaTime = 0; time = 0; timeScale = 1; frameCount = 0; }
+        internal static void Reset() { deltaTime = 0; time = 0; timeScale = 1; }
     }
 
     public static class Debug
@@ -37,7 +36,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => values[key] = value;
         public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteKey(string key) => values.Remove(key);
-        public static void Save() { }
     }
 
     public static class JsonUtility
@@ -83,7 +81,7 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9 }
+    public enum KeyCode { None = 0, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9 }
 
     public static class Input
     {
@@ -95,7 +93,6 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
     }
 
     public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
@@ -103,8 +100,6 @@ namespace UnityEngine
     public static class Screen
     {
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static int width => 1920;
-        public static int height => 1080;
     }
 
     public static class AudioListener

@@ -48,7 +48,6 @@ namespace UnityEngine.Advertisements
     /// <summary>Never has an ad to show.</summary>
     public static class Advertisement
     {
-        public static bool isReady => false;
         public static void Show(ShowOptions showOptions) => Host.Print("[ads] Unity Ads: no ad to show");
     }
 }
