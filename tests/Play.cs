@@ -11,6 +11,7 @@ public static class Play
     {
         Host.Quiet = true;
         Scenes.Setup();
+        Random.InitState(0);
     }
 
     public static void Do(params string[] commands)
