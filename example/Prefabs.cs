@@ -35,8 +35,6 @@ namespace Example
             Flame = Particles("Flame", h).gameObject;
             var damageVolume = Volume("DamageVolume", h, 0, null, null);
             var groundHit = Volume("GroundHit", h, 0, null, null);
-            groundHit.gameObject.Add<DecalDestroyer>("fadeTime", 1f);
-            Obj("Decal", groundHit.transform).Mesh<MeshRenderer>("Decal");
 
             Coin = Item<Coin>("Coin", h, 0);
             Key = Item<Key>("Key", h, 3);

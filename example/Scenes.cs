@@ -172,6 +172,9 @@ namespace Example
                     pit.Add<DamagePit>("damage", 0.5f, "targetTag", "Player", "teleportLocations", spots);
                     break;
                 case RoomType.Battle:
+                    var decal = Obj("Decal", inside.transform);
+                    decal.Add<DecalDestroyer>("fadeTime", 1f);
+                    Obj("Splat", decal.transform).AddComponent<MeshRenderer>().material = new Material(Art<Material>("Decal"));
                     Spawner("Spawner_Knight", o, -2, 2, Prefabs.Knight);
                     Spawner("Spawner_Skull", o, 2, 2, Prefabs.Skull);
                     var pot = Pot(o, -3, -3);

@@ -86,6 +86,8 @@ public class FightJobTests
         var skull = Play.All<Enemy_Skully>().First(k => k.gameObject.activeInHierarchy);
         var pot = room.GetComponentInChildren<Pot>();
         var hero = Play.Hero;
+        var decal = room.transform.Find("Inside/Decal").GetComponentInChildren<MeshRenderer>().material;
+        Assert.True(decal.color.a < 1);
         void Hit(Component target, float damage) =>
             Object.Instantiate(Prefabs().prefabDamageVolume, target.transform.position, Quaternion.identity).Configure(damage, 0, 0.1f, 0.2f, "Enemy", hero.gameObject);
 
@@ -119,6 +121,11 @@ public class FightJobTests
         Assert.False(knight.gameObject.activeSelf);
         Play.Do("wait 2");
         Assert.False(skull.gameObject.activeSelf);
+        room.transform.GetChild(0).gameObject.SetActive(false);
+        room.OnPlayerEnter(hero);
+        Assert.Equal(1, decal.color.a);
+        Play.Do("wait 1.5");
+        Assert.True(decal.color.a < 1);
         Play.NoErrors();
     }
 

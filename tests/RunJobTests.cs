@@ -175,7 +175,7 @@ public class RunJobTests
         Play.Do("wait 9");
 
         var battle = Play.All<Room>().First(r => r.roomType == RoomType.Battle);
-        var torches = battle.transform.Find("Objects/Torches") ?? battle.GetComponentsInChildren<AddSubObjects>().First().transform;
+        var torches = battle.transform.Find("Objects/Torches");
         Assert.Equal(torches.position, torches.Find("Flame(Clone)").position);
         Assert.All(battle.transform.Find("Decor").GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.isPartOfStaticBatch));
         var pot = battle.GetComponentInChildren<Pot>();

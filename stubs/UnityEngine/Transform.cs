@@ -104,7 +104,14 @@ namespace UnityEngine
         }
         public void LookAt(Transform target) => LookAt(target.position);
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        public Transform Find(string n) { foreach (var c in children) if (c.go.name == n) return c; return null; }
+        /// <summary>A child by name, or a descendant by a path such as "Objects/Door".</summary>
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (var part in path.Split('/'))
+                if ((t = t.children.Find(c => c.go.name == part)) == null) return null;
+            return t;
+        }
     }
 
     public class RectTransform : Transform
