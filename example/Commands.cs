@@ -114,7 +114,8 @@ namespace Example
                 sb.AppendLine();
             }
             var children = go.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t =>
-                t.name + (t.GetComponent<Text>() is Text text ? " \"" + text.text + "\"" : t.GetComponent<Image>()?.sprite is Sprite sprite ? " [" + sprite.name + "]" : "")).ToList();
+                t.name + (t.GetComponent<Text>() is Text text ? " \"" + text.text + "\"" : t.GetComponent<TMP_Text>() is TMP_Text tmp ? " \"" + tmp.text + "\""
+                    : t.GetComponent<Image>()?.sprite is Sprite sprite ? " [" + sprite.name + "]" : "")).ToList();
             if (children.Count > 0) sb.AppendLine("  children: " + string.Join(", ", children));
             foreach (var grid in go.GetComponentsInChildren<GridLayoutGroup>()) Grid(sb, grid);
             return sb.ToString().TrimEnd();
