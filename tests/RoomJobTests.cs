@@ -137,22 +137,25 @@ public class RoomJobTests
         Play.Enter(shop);
         var pedestal = shop.GetComponentsInChildren<PurchaseItem>().First();
         var item = Play.Field<ItemBase>(pedestal, "spawnedItem");
+        void Visit()
+        {
+            Walking.WalkTo(shop.transform.position, 2);
+            Walking.WalkTo(pedestal.transform.position - pedestal.transform.forward * 0.2f, 2);
+        }
         Assert.True(item.gameObject.activeSelf);
         Assert.Equal(item.Price.ToString(), pedestal.GetComponentInChildren<TextMesh>().text);
-        Walking.WalkTo(pedestal.transform.position - pedestal.transform.forward * 0.2f, 2);
+        Visit();
         Assert.True(item.gameObject.activeSelf && pedestal.GetComponentInChildren<TextMesh>() != null);
 
         if (item is Heart) { Object.Instantiate(Example.Prefabs.Assets.prefabDamageVolume_GroundHit, hero.transform.position, Quaternion.identity).Configure(0.5f, 0, 0.1f, 1, "Player", shop.gameObject); Play.Do("wait 1.5"); }
         for (int i = 0; i < item.Price + 1; i++) Play.Do("key 5");
-        Walking.WalkTo(shop.transform.position, 2);
-        Walking.WalkTo(pedestal.transform.position - pedestal.transform.forward * 0.2f, 2);
+        Visit();
         Assert.Equal(1, hero.Inventory.Coins);
         Assert.Null(pedestal.GetComponentInChildren<TextMesh>());
         Play.Do("wait 1.5");
         Assert.False(item.gameObject.activeSelf);
         Play.Do("key 5");
-        Walking.WalkTo(shop.transform.position, 2);
-        Walking.WalkTo(pedestal.transform.position - pedestal.transform.forward * 0.2f, 2);
+        Visit();
         Assert.Equal(2, hero.Inventory.Coins);
         Play.NoErrors();
     }

@@ -42,7 +42,6 @@ namespace UnityEngine
         internal static List<ITick> ticking = new List<ITick>();
         internal static List<Coroutine> coroutines = new List<Coroutine>();
         internal static List<Object> destroyQueue = new List<Object>();
-        internal static List<Action> frameHooks = new List<Action>();
         internal static int defer, frame;
         static float fixedAccumulator;
         static string[] layers;
@@ -358,7 +357,7 @@ namespace UnityEngine
 
         internal static T Clone<T>(T original, Transform parent, bool worldStays, (Vector3 position, Quaternion rotation)? at) where T : Object
         {
-            if (IsNullObject(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject root = original as GameObject ?? (original as Component)?.gameObject;
             if (root == null) return (T)Serializer.CloneAsset(original);
 
@@ -386,8 +385,6 @@ namespace UnityEngine
             Refresh(copy);
             return (T)map[original];
         }
-
-        static bool IsNullObject(Object o) => Object.IsNull(o);
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
@@ -443,9 +440,9 @@ namespace UnityEngine
             return fieldCache[type] = list.ToArray();
         }
 
-        static bool IsElement(Type t) => t.IsPrimitive || t == typeof(string) || t.IsEnum || typeof(Object).IsAssignableFrom(t) || IsSerializableStruct(t);
+        static bool IsElement(Type t) => t.IsPrimitive || t == typeof(string) || t.IsEnum || typeof(Object).IsAssignableFrom(t) || IsSerializableClassOrStruct(t);
 
-        static bool IsSerializableStruct(Type t) =>
+        static bool IsSerializableClassOrStruct(Type t) =>
             !t.IsArray && !typeof(Delegate).IsAssignableFrom(t) && (t.Attributes & TypeAttributes.Serializable) != 0
             && !t.IsAbstract && !(t.Namespace ?? "").StartsWith("System") && !t.IsGenericTypeDefinition;
 
