@@ -95,7 +95,10 @@ namespace Example
             return fields.Length == 0 ? v.ToString() : "{" + string.Join(", ", fields.Select(f => f.Name + ": " + Value(f.GetValue(v), depth + 1))) + "}";
         }
 
-        /// <summary>The object's place and state, and each component's serialized fields and public properties.</summary>
+        /// <summary>
+        /// The object's place and state, and each component's serialized fields and public properties;
+        /// below a renderer its material's shader and colour, an animator's state, whether particles play.
+        /// </summary>
         public static string Show(GameObject go)
         {
             var sb = new StringBuilder();
@@ -112,6 +115,9 @@ namespace Example
                         sb.Append(' ').Append(p.Name).Append('=').Append(Value(value)).Append(';');
                     }
                 sb.AppendLine();
+                if (c is Renderer r && r.material != null) sb.AppendLine($"    material {r.material.name}: shader {Value(r.material.shader)}, colour {r.material.color}");
+                if (c is Animator animator) sb.AppendLine($"    state \"{animator.state}\"");
+                if (c is ParticleSystem particles) sb.AppendLine($"    playing {particles.isPlaying}");
             }
             var children = go.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t =>
                 t.name + (t.GetComponent<Text>() is Text text ? " \"" + text.text + "\"" : t.GetComponent<TMP_Text>() is TMP_Text tmp ? " \"" + tmp.text + "\""

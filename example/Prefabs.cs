@@ -193,7 +193,7 @@ namespace Example
             model.Add<Player_AnimatorFeedback>("leftFeetDust", feet, "rightFeetDust", feet);
             var ik = model.Add<FullBodyBipedIK>();
             var body = Obj("HeroBody", model.transform).Mesh<SkinnedMeshRenderer>("Hero");
-            var sword = Obj("Sword", model.transform, 0.4f, 1, 0.3f);
+            var sword = Obj("Sword", model.transform, 0.4f, 0.5f, 0.3f);
             sword.Add<Animation>().AddClip(new AnimationClip { length = 0.5f }, "SwingAnimation");
             var swordMesh = Obj("SwordMesh", sword.transform);
             swordMesh.Mesh<MeshRenderer>("Sword");
@@ -241,7 +241,7 @@ namespace Example
             UI("Resume", pause.transform).Button(player, "PauseGame", false);
 
             var gameOver = UI("GameOverMenu", root.transform);
-            gameOver.Add<CanvasGroup>("alpha", 0f, "interactable", false, "blocksRaycasts", false);
+            gameOver.Add<CanvasGroup>("alpha", 0f);
             var seed = UI("Seed", gameOver.transform).Add<TextMeshProUGUI>();
             var menu = gameOver.Add<Player_GameOverMenu>("seedText", seed);
             UI("Restart", gameOver.transform).Button(menu, "Restart").interactable = false;
@@ -249,6 +249,7 @@ namespace Example
 
             var deathCamera = Obj("DeathCamera", root.transform, 0, 4, -4);
             deathCamera.Add<CinemachineVirtualCamera>("m_Priority", 0);
+            deathCamera.Add<CinemachineOrbitalTransposer>();
             deathCamera.Add<Player_CameraDeathZoom>();
             return player;
         }

@@ -14,7 +14,8 @@ namespace Example
 {
     /// <summary>
     /// The scenes in build order: the menu, the dungeon, then one four-door room scene for each
-    /// room type, named so that LevelRoomGenerator reads them.
+    /// room type and a two-door battle room, named so that LevelRoomGenerator reads them: the
+    /// fourth part of a name is the door count and the layout (Cross, or Aside for doors side by side).
     /// </summary>
     public static class Scenes
     {
@@ -22,7 +23,7 @@ namespace Example
         {
             (RoomType.Start, "Room_Start_1_4-C"), (RoomType.Battle, "Room_Battle_1_4-C"), (RoomType.Boss, "Room_Boss_1_4-C"),
             (RoomType.Treasure, "Room_Treasure_1_4-C"), (RoomType.Secret, "Room_Secret_1_4-C"), (RoomType.Shop, "Room_Shop_1_4-C"),
-            (RoomType.Gauntlet, "Room_Gauntlet_1_4-C"),
+            (RoomType.Gauntlet, "Room_Gauntlet_1_4-C"), (RoomType.Battle, "Room_Battle_2_2-A"),
         };
 
         /// <summary>Resets the world, builds the prefabs and registers every scene.</summary>
@@ -32,7 +33,7 @@ namespace Example
             Host.Build(Prefabs.Build);
             Host.RegisterScene("Menu", Menu);
             Host.RegisterScene("Dungeon", Dungeon);
-            foreach (var (type, scene) in Rooms) Host.RegisterScene(scene, () => Room(type));
+            foreach (var (type, scene) in Rooms) Host.RegisterScene(scene, () => Room(type, scene.Split('_')[3][0] - '0'));
         }
 
         static SceneField Field(string scene) => Set(new SceneField(), "sceneName", scene);
@@ -63,7 +64,7 @@ namespace Example
             var cell = UI(name, parent, false);
             var image = cell.Image("Cell");
             var label = UI("Label", cell.transform).Add<Text>();
-            var doors = Enumerable.Range(0, 4).Select(k => UI("Door" + k, cell.transform).Image("CellDoor")).ToArray();
+            var doors = Enumerable.Range(0, 4).Select(k => UI("Door" + k, cell.transform, false).Image("CellDoor")).ToArray();
             cell.Add<DrawGenerationDebugData>("image", image, "text", label, "doorImages", doors);
             return cell;
         }
@@ -84,7 +85,7 @@ namespace Example
 
             var limits = new[] { RoomType.Treasure, RoomType.Secret, RoomType.Gauntlet, RoomType.Shop }
                 .Select(t => new LevelDataGenerator.SpecialRoomLimit { type = t, minSegments = t == RoomType.Treasure ? 1 : 0, maxSegments = 1 }).ToList();
-            generator.Add<LevelRoomGenerator>("spawnDistance", 30f, "globalRoomListeners", new[] { minimap },
+            generator.Add<LevelRoomGenerator>("spawnDistance", 36f, "globalRoomListeners", new[] { minimap },
                 "start", Fields(RoomType.Start), "battle", Fields(RoomType.Battle), "boss", Fields(RoomType.Boss), "gauntlet", Fields(RoomType.Gauntlet),
                 "secret", Fields(RoomType.Secret), "treasure", Fields(RoomType.Treasure), "shop", Fields(RoomType.Shop));
             generator.Add<LevelDataGenerator>("gridSize", new IntVector2(7, 7), "specialRooms", limits, "specialRoomSensitivity", 2,
@@ -124,6 +125,7 @@ namespace Example
             var brain = camera.Add<CinemachineBrain>();
             camera.Add<TonemappingColorGrading>().enabled = false;
             var main = Obj("CM Main", rig.transform).Add<CinemachineVirtualCamera>();
+            main.gameObject.Add<CinemachineBasicMultiChannelPerlin>();
             var swing = Obj("CM Swing", rig.transform, active: false).Add<CinemachineVirtualCamera>("m_Priority", 0);
             var hit = Obj("CM Hit", rig.transform).Add<CinemachineVirtualCamera>("m_Priority", 0);
             return rig.Add<CameraManager>("mainCamera", main, "swingCamera", swing, "hitCamera", hit, "brain", brain);
@@ -135,11 +137,12 @@ namespace Example
 
         /// <summary>
         /// A 12 by 12 room: child 0 shows while the hero is inside, child 1 holds what reacts to the
-        /// room. Door slots: Left -x, Forward +z, Right +x, Back -z, each facing into the room.
+        /// room. Door slots: Left -x, Forward +z, Right +x, Back -z, each facing into the room; a
+        /// two-door room has only Left and Forward, and walls where the others would be.
         /// </summary>
-        public static void Room(RoomType type)
+        public static void Room(RoomType type, int doorCount = 4)
         {
-            var root = Obj("Room_" + type, tag: "Room");
+            var root = Obj("Room_" + type + (doorCount < 4 ? "_" + doorCount + "Doors" : ""), tag: "Room");
             var trigger = root.Box(12, 4, 12, 2, true);
             var inside = Obj("Inside", root.transform);
             Obj("Light", inside.transform).Mesh<MeshRenderer>("Light");
@@ -150,13 +153,16 @@ namespace Example
             foreach (var (x, z, sx, sz) in new[] { (-3.5f, 5.5f, 5f, 1f), (3.5f, 5.5f, 5f, 1f), (-3.5f, -5.5f, 5f, 1f), (3.5f, -5.5f, 5f, 1f),
                 (5.5f, -3.5f, 1f, 5f), (5.5f, 3.5f, 1f, 5f), (-5.5f, -3.5f, 1f, 5f), (-5.5f, 3.5f, 1f, 5f) })
                 Obj("Wall", decor.transform, x, 0, z).Box(sx, 3, sz, 1.5f);
+            if (doorCount == 2)
+                foreach (var (x, z, sx, sz) in new[] { (5.5f, 0f, 1f, 2f), (0f, -5.5f, 2f, 1f) })
+                    Obj("Wall", decor.transform, x, 0, z).Box(sx, 3, sz, 1.5f);
 
             var doors = new Room.Doors
             {
                 Left = Door("Door_Left", objects.transform, -5, 0, 90),
                 Forward = Door("Door_Forward", objects.transform, 0, 5, 180),
-                Right = Door("Door_Right", objects.transform, 5, 0, -90),
-                Back = Door("Door_Back", objects.transform, 0, -5, 0),
+                Right = doorCount == 4 ? Door("Door_Right", objects.transform, 5, 0, -90) : null,
+                Back = doorCount == 4 ? Door("Door_Back", objects.transform, 0, -5, 0) : null,
             };
             var room = root.Add<Room>("roomType", type, "doors", doors, "boxCollider", trigger);
             Transform o = objects.transform;

@@ -27,7 +27,8 @@ public class DamageVolume : MonoBehaviour
     }
 
     /// <summary>
-    /// Sets the volume up and switches it on for _seconds, sized to _radius.
+    /// Sets the volume up and switches it on for _seconds, sized to _radius. When the time ends a
+    /// volume of its own (no parent) is destroyed; one that is part of another object is switched off.
     /// </summary>
     public void Configure(float _damage, float _pushback, float _seconds, float _radius, string _targetTag, GameObject _owner)
     {
@@ -39,7 +40,11 @@ public class DamageVolume : MonoBehaviour
 
         gameObject.SetActive(true);
         StopAllCoroutines();
-        StartCoroutine(CoroutineUtils.WaitForSeconds(() => gameObject.SetActive(false), _seconds));
+        StartCoroutine(CoroutineUtils.WaitForSeconds(() =>
+        {
+            if (transform.parent == null) Destroy(gameObject);
+            else gameObject.SetActive(false);
+        }, _seconds));
     }
 
     /// <summary>

@@ -123,6 +123,7 @@ public class Enemy_Boss_OneEye : EnemyBase, IDamageable
                 yield return new WaitForSeconds(0.25f);
 
                 navAgent.speed = baseSpeed;
+                navAgent.stoppingDistance = baseStoppingDistance;
                 animator.PlayInFixedTime("JumpDown");
 
                 yield return new WaitForSeconds(0.1f);

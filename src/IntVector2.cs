@@ -69,9 +69,4 @@ public struct IntVector2
     {
         return new Vector3(x, 0, -y);
     }
-
-    public override string ToString()
-    {
-        return string.Format("({0}, {1})", x, y);
-    }
 }

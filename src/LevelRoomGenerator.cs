@@ -120,7 +120,8 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
 
                     for (int k = 0; k < allRoomDoors.Length; k++)
                     {
-                        if (allRoomDoors[k] != null)
+                        // Slots walled off because the cell has no door there are not linked.
+                        if (allRoomDoors[k] != null && roomData[i, j].doors[k])
                         {
                             // Door index to neighbour here: 0 = j-1, 1 = i-1, 2 = j+1, 3 = i+1.
                             switch (k)

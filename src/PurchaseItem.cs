@@ -45,7 +45,7 @@ public class PurchaseItem : MonoBehaviour, IInteractable, IReactToRoom
 
     public void OnRoomEvent(E.RoomEvent _event, IntVector2 _gridPos)
     {
-        if (_event == E.RoomEvent.Entered)
+        if (_event == E.RoomEvent.Entered && !purchased)
         {
             // Needs GenerationDone to have run first, since the item is created there.
             spawnedItem.gameObject.SetActive(true);

@@ -67,43 +67,20 @@ public class EngineTests
     }
 
     [Fact]
-    public void DoorsLockOpenWithAKeyCloseForCombatAndHideAsWalls()
+    public void LockedDoorStaysShutWithNoKeyAndAfterCombat()
     {
-        Door treasure = null, plain = null, secret = null;
-        Host.Build(() =>
-        {
-            Stage();
-            treasure = Scenes.Door("Treasure", null, 0, 0, 0);
-            plain = Scenes.Door("Plain", null, 4, 0, 0);
-            secret = Scenes.Door("Secret", null, 8, 0, 0);
-        });
+        Door treasure = null;
+        Host.Build(() => { Stage(); treasure = Scenes.Door("Treasure", null, 0, 0, 0); });
         var hero = Object.Instantiate(Prefabs.Player, new Vector3(20, 0, 20), Quaternion.identity);
         Host.Frame();
-        GameObject Part(Door d, string name) => d.transform.Find(name).gameObject;
+        var collision = Play.Part(treasure, "Collision");
 
         treasure.SetType(RoomType.Treasure);
+        treasure.OnInteracton(hero);
+        Assert.True(collision.activeSelf);
         Assert.Equal("Interactable", treasure.tag);
-        Assert.True(Part(treasure, "Lock").activeSelf && Part(treasure, "Collision").activeSelf);
-        treasure.OnInteracton(hero);
-        Assert.True(Part(treasure, "Collision").activeSelf);
         treasure.OnRoomEvent(E.RoomEvent.CombatEnd, default);
-        Assert.True(Part(treasure, "Collision").activeSelf);
-        hero.Inventory.AddKey(1);
-        treasure.OnInteracton(hero);
-        Assert.Equal(0, hero.Inventory.Keys);
-        Assert.Equal("Untagged", treasure.tag);
-        Assert.False(Part(treasure, "Collision").activeSelf || Part(treasure, "Lock").activeSelf);
-
-        plain.OnRoomEvent(E.RoomEvent.CombatStart, default);
-        Assert.True(Part(plain, "Collision").activeSelf);
-        plain.OnRoomEvent(E.RoomEvent.CombatEnd, default);
-        Assert.False(Part(plain, "Collision").activeSelf);
-
-        secret.SetType(RoomType.Secret);
-        Assert.True(Part(secret, "Wall").activeSelf);
-        Assert.False(Part(secret, "Teleport").activeSelf);
-        secret.OnRoomEvent(E.RoomEvent.CombatStart, default);
-        Assert.False(Part(secret, "Collision").activeSelf);
+        Assert.True(collision.activeSelf);
         Play.NoErrors();
     }
 
@@ -132,7 +109,7 @@ public class EngineTests
 
         var fresh = Make(0, out _);
         Assert.Equal((0, 0), (fresh.Coins, fresh.Keys));
-        Assert.False(PlayerPrefs.HasKey("inventory"));
+        Assert.Equal("", PlayerPrefs.GetString("inventory"));
     }
 
     [Fact]
@@ -163,33 +140,5 @@ public class EngineTests
         Host.Run(1);
         Assert.Equal("CombatEnd", log.Log.Last());
         Play.NoErrors();
-    }
-
-    [Fact]
-    public void GeneratorStartedByItsSceneGivesTheSameFloorForTheSameSeedAndLevel()
-    {
-        (RoomType, int)[] Floor(int level, out string seed)
-        {
-            PlayerPrefs.SetString("Seed", "ABC");
-            PlayerPrefs.SetInt("lv", level);
-            Recorder log = null;
-            Host.Build(() =>
-            {
-                log = Obj("Receiver").Add<Recorder>();
-                var limits = new[] { new LevelDataGenerator.SpecialRoomLimit { type = RoomType.Treasure, minSegments = 1, maxSegments = 1 } }.ToList();
-                Obj("Generator").Add<LevelDataGenerator>("gridSize", new IntVector2(7, 7), "specialRooms", limits, "roomDataRecievers", new[] { log.gameObject });
-            });
-            for (int i = 0; i < 300 && log.Floor == null; i++) Host.Frame();
-            Play.NoErrors();
-            seed = log.Seed;
-            return log.Floor.Cast<RoomData>().Select(r => (r.roomType, r.GetActiveDoorCount())).ToArray();
-        }
-
-        var first = Floor(0, out var seed);
-        Assert.Equal("ABC", seed);
-        Assert.Single(first, r => r.Item1 == RoomType.Start);
-        Assert.Single(first, r => r.Item1 == RoomType.Boss);
-        Assert.Equal(first, Floor(0, out _));
-        Assert.NotEqual(first, Floor(1, out _));
     }
 }

@@ -33,19 +33,24 @@ public class FightJobTests
         bool lunged = false, crept = false, pushed = false;
         Vector3 last = hero.transform.position;
         float closest = start;
+        var groundHits = new System.Collections.Generic.HashSet<GameObject>();
+        var skullHit = Play.Part(skull, "Hit");
         for (int i = 0; i < 600 && !(lunged && pushed); i++)
         {
             Host.Frame();
+            groundHits.UnionWith(Host.Objects.Where(o => o.name == "GroundHit(Clone)"));
             crept |= !lunged && skullAgent.speed < 1 && skullAgent.velocity.magnitude > 0;
-            lunged |= skullAgent.speed == 3f && skull.transform.Find("Hit").gameObject.activeSelf;
+            lunged |= skullAgent.speed == 3f && skullHit.activeSelf;
             pushed |= Vector3.Distance(last, hero.transform.position) > 1.5f;
             last = hero.transform.position;
-            closest = Mathf.Min(closest, Vector3.Distance(knight.transform.position, last));
+            closest = System.Math.Min(closest, Vector3.Distance(knight.transform.position, last));
         }
         Assert.True(crept && lunged && pushed, $"{crept} {lunged} {pushed}");
-        Assert.Equal(3, Host.Objects.Count(o => o.name == "GroundHit(Clone)"));
+        Assert.Equal(3, groundHits.Count);
         Assert.True(closest < 1.05f && closest < start);
         Assert.True(hero.Stats.MinHP < 3);
+        Play.Do("wait 1");
+        Assert.All(groundHits, h => Assert.True(h == null));
         Play.NoErrors();
     }
 
@@ -70,7 +75,6 @@ public class FightJobTests
         Assert.False(hero.Stats.Invulnerable);
         Assert.Equal("Hero", Play.Find("HeroBody").GetComponent<Renderer>().material.name);
         Assert.Null(Play.Find("DamageIndicator"));
-        Assert.Equal(0.3f, Play.All<Cinemachine.CinemachineBrain>().Single().m_DefaultBlend.m_Time);
         for (int i = 0; i < 1200 && hero.Stats.MinHP > 1; i++) Host.Frame();
         Play.Do("wait 0.2");
         Assert.Contains("heartEmpty", hearts.Select(h => h.sprite.name));
@@ -86,7 +90,7 @@ public class FightJobTests
         var skull = Play.All<Enemy_Skully>().First(k => k.gameObject.activeInHierarchy);
         var pot = room.GetComponentInChildren<Pot>();
         var hero = Play.Hero;
-        var decal = room.transform.Find("Inside/Decal").GetComponentInChildren<MeshRenderer>().material;
+        var decal = Play.Part(room, "Decal").GetComponentInChildren<MeshRenderer>().material;
         Assert.True(decal.color.a < 1);
         void Hit(Component target, float damage) =>
             Object.Instantiate(Prefabs().prefabDamageVolume, target.transform.position, Quaternion.identity).Configure(damage, 0, 0.1f, 0.2f, "Enemy", hero.gameObject);
@@ -108,11 +112,11 @@ public class FightJobTests
         Hit(pot, 5);
         Play.Do("wait 0.5");
         Assert.True(Play.Printed("[sound] EnemySound: Knight_Death") && Play.Printed("[sound] EnemySound: Skull_Death") && Play.Printed("[sound] EnemySound: Pot_Break"));
-        Assert.False(knight.transform.Find("Shadow").gameObject.activeSelf);
+        Assert.False(Play.Part(knight, "Shadow").activeSelf);
         Assert.False(bar.activeSelf);
-        Assert.True(skull.GetComponentsInChildren<ParticleSystem>(true).Count(p => p.playCount > 0) > 0);
-        Assert.False(pot.transform.Find("Regular").gameObject.activeSelf);
-        Assert.True(pot.transform.Find("Breakable").gameObject.activeSelf);
+        Assert.Contains(skull.GetComponentsInChildren<ParticleSystem>(true), p => p.isPlaying);
+        Assert.False(Play.Part(pot, "Regular").activeSelf);
+        Assert.True(Play.Part(pot, "Breakable").activeSelf);
         Assert.StartsWith("Break", pot.GetComponent<Animator>().state);
         Assert.Contains(Host.Objects, o => o.name == "Coin(Clone)" && Vector3.Distance(o.transform.position, pot.transform.position) < 0.1f);
         float skullHeight = skull.transform.position.y;

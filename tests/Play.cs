@@ -46,6 +46,9 @@ public static class Play
     public static T Field<T>(object target, string field) => (T)Host.Get(target, field);
     public static bool Printed(string text) => Host.Lines.Any(l => l.Contains(text));
     public static GameObject Find(string name) => Host.Find(name);
+    /// <summary>The part of that name in the object, active or not.</summary>
+    public static GameObject Part(Component of, string name) => of.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    public static int Loaded(string scene) => Host.Lines.Count(l => l == "[scene] loaded " + scene);
     public static IEnumerable<T> All<T>() where T : Component => Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null);
     public static Room RoomOf(RoomType type) => All<Room>().First(r => r.roomType == type);
     public static RoomData[,] Grid => All<LevelRoomGenerator>().Single().roomData;
@@ -77,6 +80,13 @@ public class Recorder : MonoBehaviour, IDamageable, IHealable, IListenToInventor
     public void OnRoomLoaded(Room _room, System.Random _rnd) { }
     public void OnRoomEvent(E.RoomEvent _event, IntVector2 _gridPos) => Log.Add(_event.ToString());
     public void OnDataGenerated(RoomData[,] _roomData, System.Random _rnd, string _seed, IntVector2 _startLocation) { Floor = _roomData; Seed = _seed; }
+}
+
+/// <summary>Writes down the triggers it enters.</summary>
+public class TriggerLog : MonoBehaviour
+{
+    public List<string> Entered = new List<string>();
+    void OnTriggerEnter(Collider other) => Entered.Add(other.name);
 }
 
 public static class Walking

@@ -11,8 +11,8 @@ public class RoomJobTests
         Object.Instantiate(Example.Prefabs.Assets.prefabDamageVolume, target.transform.position, Quaternion.identity)
             .Configure(damage, 0, 0.1f, 1f, "Enemy", Play.Hero.gameObject);
 
-    static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => !d.transform.Find("Wall").gameObject.activeSelf)
-        .All(d => d.transform.Find("Collision").gameObject.activeSelf);
+    static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => d != null && !Play.Part(d, "Wall").activeSelf)
+        .All(d => Play.Part(d, "Collision").activeSelf);
 
     [Fact]
     public void BossIntroFightMinionsAndDeathOpenThePortal()
@@ -31,19 +31,22 @@ public class RoomJobTests
 
         Assert.True(Play.Until(() => hero.gameObject.activeSelf, 4));
         Assert.True(boss.enabled);
-        Assert.Equal(room.transform.TransformPoint(new Vector3(0, 0, -3)), hero.transform.position);
+        Assert.Equal(Play.Part(room, "PlayerTeleport").transform.position, hero.transform.position);
         Assert.Equal("bossMusic", Play.Find("Music").GetComponent<AudioSource>().clip.name);
         var bar = Play.Find("BossHealthBar").GetComponent<Slider>();
         Assert.Equal(10, bar.maxValue);
 
         var stats = boss.GetComponent<Stats>();
         bool leapt = false, slammed = false;
+        var slam = Play.Part(boss, "Slam");
         Assert.True(Play.Until(() =>
         {
             leapt |= boss.GetComponentInChildren<Animator>().state == "JumpUp";
-            slammed |= boss.transform.Find("Slam").gameObject.activeSelf;
+            slammed |= slam.activeSelf;
             return leapt && slammed;
         }, 30));
+        Assert.True(Play.Until(() => !Play.Field<bool>(boss, "jumping")));
+        Assert.Equal(1.5f, boss.GetComponent<UnityEngine.AI.NavMeshAgent>().stoppingDistance);
         Assert.True(Play.Until(() => { if (stats.MinHP == 10 && !stats.Invulnerable) Hit(boss, 6); return stats.MinHP < 5; }, 10));
         Play.Do("wait 0.5");
         Assert.Equal(4, bar.value, 1);
@@ -79,12 +82,12 @@ public class RoomJobTests
 
         var treasure = Play.RoomOf(RoomType.Treasure);
         var grid = Play.Grid;
-        var locked = Play.All<Door>().Single(d => d.tag == "Interactable" && !d.transform.Find("Wall").gameObject.activeSelf && d.GetComponentInParent<Room>().roomType != RoomType.Secret);
+        var locked = Play.All<Door>().Single(d => d.tag == "Interactable" && !Play.Part(d, "Wall").activeSelf && d.GetComponentInParent<Room>().roomType != RoomType.Secret);
         var from = locked.GetComponentInParent<Room>();
         Play.Enter(from, 6);
         Play.Do("key 1", "wait 2");
         Walking.WalkTo(locked.transform.position + locked.transform.forward * 1.5f);
-        Assert.True(locked.transform.Find("Collision").gameObject.activeSelf);
+        Assert.True(Play.Part(locked, "Collision").activeSelf);
         int keys = hero.Inventory.Keys;
         Walking.GoThrough(locked);
         Assert.Equal(keys - 1, hero.Inventory.Keys);
@@ -153,6 +156,9 @@ public class RoomJobTests
         Assert.Equal(1, hero.Inventory.Coins);
         Assert.Null(pedestal.GetComponentInChildren<TextMesh>());
         Play.Do("wait 1.5");
+        Assert.False(item.gameObject.activeSelf);
+        Play.Enter(Play.RoomOf(RoomType.Start));
+        Play.Enter(shop);
         Assert.False(item.gameObject.activeSelf);
         Play.Do("key 5");
         Visit();

@@ -1,7 +1,6 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -69,20 +68,20 @@ public class RunJobTests
         Play.Do("wait 2.5");
         Assert.True(Play.Printed("[ads] Unity Ads: no ad to show"));
         Assert.Equal(0, Play.All<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>().Single().colorGrading.basics.saturation, 2);
-        Assert.Equal(0, hero.transform.Find("HUD").GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(0, Play.Part(hero, "HUD").GetComponent<CanvasGroup>().alpha);
         var menu = Play.Find("GameOverMenu");
         Assert.Equal("SHOP", menu.GetComponentInChildren<TMP_Text>().text);
         Assert.True(menu.GetComponent<CanvasGroup>().alpha > 0.5f);
         Assert.True(Play.Find("Restart").GetComponent<Button>().interactable);
 
         Play.Do("press Restart", "wait 11");
-        Assert.Equal("Dungeon", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, Play.Loaded("Dungeon"));
         Assert.NotEqual("SHOP", PlayerPrefs.GetString("Seed"));
         Assert.Equal(8, PlayerPrefs.GetString("Seed").Length);
         Assert.True(Player.isAlive);
         HitHero(5);
         Play.Do("wait 4", "press MainMenu", "wait 1");
-        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Assert.Equal(2, Play.Loaded("Menu"));
         Play.NoErrors();
     }
 
@@ -118,7 +117,7 @@ public class RunJobTests
         Assert.Equal(2.5f, hero.Stats.MinHP);
         Vector3 fell = hero.transform.position;
         Play.Do("wait 2");
-        var nearest = pit.transform.parent.Find("SafeSpots").Cast<Transform>().OrderBy(t => Vector3.Distance(t.position, fell)).First();
+        var nearest = Play.Part(start, "SafeSpots").transform.Cast<Transform>().OrderBy(t => Vector3.Distance(t.position, fell)).First();
         Assert.Equal(nearest.position, hero.transform.position);
 
         hero.Stats.SetInvulnerable(1, true);
@@ -154,6 +153,7 @@ public class RunJobTests
         Play.Enter(battle, 6);
         Play.Do("key 1", "wait 0.2");
         Assert.All(Play.All<EnemyBase>().Where(e => e.gameObject.activeInHierarchy), e => Assert.True(e.GetComponent<Stats>().MinHP <= 0));
+        Assert.All(Play.All<Pot>(), p => Assert.Equal(p.GetComponentInParent<Room>() != battle, Play.Part(p, "Regular").activeSelf));
         Play.NoErrors();
     }
 
@@ -169,20 +169,24 @@ public class RunJobTests
         Assert.True(Play.Until(() => Play.Hero != null, 5));
         Host.Frame();
         var hero = Play.Hero;
-        var shadow = hero.transform.Find("Shadow");
-        Assert.Equal(9, hero.transform.Find("HeroModel").position.y, 1);
-        Assert.Equal(hero.transform.Find("HeroModel").position.x, shadow.position.x, 3);
+        var shadow = Play.Part(hero, "Shadow").transform;
+        var model = Play.Part(hero, "HeroModel").transform;
+        Assert.Equal(9, model.position.y, 1);
+        Assert.Equal(model.position.x, shadow.position.x, 3);
         Play.Do("wait 9");
 
         var battle = Play.All<Room>().First(r => r.roomType == RoomType.Battle);
-        var torches = battle.transform.Find("Objects/Torches");
-        Assert.Equal(torches.position, torches.Find("Flame(Clone)").position);
-        Assert.All(battle.transform.Find("Decor").GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.isPartOfStaticBatch));
+        var torches = Play.Part(battle, "Torches").transform;
+        Assert.Equal(torches.position, Play.Part(torches, "Flame(Clone)").transform.position);
+        Assert.All(Play.Part(battle, "Decor").GetComponentsInChildren<MeshRenderer>(), r => Assert.True(r.isPartOfStaticBatch));
         var pot = battle.GetComponentInChildren<Pot>();
-        Assert.True(Physics.GetIgnoreCollision(pot.GetComponent<BoxCollider>(), battle.GetComponent<BoxCollider>()));
+        var triggers = pot.gameObject.AddComponent<TriggerLog>();
+        pot.transform.SetParent(null);
+        Play.Do("wait 0.1");
+        Assert.DoesNotContain(battle.name, triggers.Entered);
         var vault = Play.RoomOf(RoomType.Secret).GetComponentsInChildren<SetDoor>().Single();
         Assert.Equal("Interactable", vault.tag);
-        Assert.True(vault.transform.Find("Lock").gameObject.activeSelf);
+        Assert.True(Play.Part(vault, "Lock").activeSelf);
 
         var coin = Object.Instantiate(Example.Prefabs.Coin, new Vector3(50, 0, 50), Quaternion.identity);
         Assert.InRange(coin.GetComponent<AudioSource>().pitch, 0.9f, 1.1f);

@@ -21,9 +21,9 @@ public class StartJobTests
         Assert.Equal("ABC", PlayerPrefs.GetString("Seed"));
         var fade = Play.Find("Fade").GetComponent<Image>();
         Assert.True(fade.enabled && fade.color.a > 0.3f && fade.color.a < 1);
-        Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+        Assert.Equal(0, Play.Loaded("Dungeon"));
         Play.Do("wait 1");
-        Assert.Equal("Dungeon", SceneManager.GetActiveScene().name);
+        Assert.Equal(1, Play.Loaded("Dungeon"));
         Play.NoErrors();
     }
 
@@ -81,18 +81,28 @@ public class StartJobTests
         var rooms = Play.All<Room>().ToList();
         var start = rooms.Single(r => r.roomType == RoomType.Start);
         Assert.Equal(grid.Cast<RoomData>().Count(c => c.roomType != RoomType.Empty), rooms.Count);
-        Assert.Equal(rooms.Count, SceneManager.sceneCount - 1);
+        Assert.Equal(rooms.Count, Host.Lines.Count(l => l.EndsWith("(additive)")));
+        Assert.Contains(rooms, r => r.doors.GetDoorArray().Contains(null) && r.transform.forward != Vector3.forward);
+        int besideTreasure = 0;
+        float apart = Play.Field<float>(Play.All<LevelRoomGenerator>().Single(), "spawnDistance");
         foreach (var room in rooms)
         {
             var data = grid[room.gridY, room.gridX];
             Assert.Equal(data.roomType, room.roomType);
-            Assert.Equal(new Vector3(room.gridX - start.gridX, 0, start.gridY - room.gridY) * 30, room.transform.position);
+            Assert.Equal(new Vector3(room.gridX - start.gridX, 0, start.gridY - room.gridY) * apart, room.transform.position);
             for (int k = 0; k < 4; k++)
             {
                 var door = room.doors.GetDoor(k);
-                bool wall = door.transform.Find("Wall").gameObject.activeSelf;
-                var neighbour = data.doors[k] ? rooms.Single(r => r.gridX == room.gridX + (k == 0 ? -1 : k == 2 ? 1 : 0) && r.gridY == room.gridY + (k == 1 ? -1 : k == 3 ? 1 : 0)) : null;
-                if (neighbour == null) { Assert.True(wall); continue; }
+                var step = new Vector3(k == 0 ? -1 : k == 2 ? 1 : 0, 0, k == 1 ? 1 : k == 3 ? -1 : 0) * apart;
+                var neighbour = rooms.SingleOrDefault(r => r.transform.position == room.transform.position + step);
+                if (!data.doors[k])
+                {
+                    Assert.True(door == null || Play.Part(door, "Wall").activeSelf && door.tag != "Interactable");
+                    if (door != null && neighbour?.roomType == RoomType.Treasure) besideTreasure++;
+                    continue;
+                }
+                Assert.True(Vector3.Dot(door.transform.position - room.transform.position, step) > 0);
+                bool wall = Play.Part(door, "Wall").activeSelf;
                 Assert.Equal(neighbour.roomType == RoomType.Secret, wall);
                 Assert.Equal(neighbour.roomType == RoomType.Treasure, door.tag == "Interactable");
                 var target = Play.Field<Transform>(door.GetComponentInChildren<TeleportVolume>(true), "targetPosition");
@@ -104,8 +114,9 @@ public class StartJobTests
                 }
             }
         }
+        Assert.True(besideTreasure > 0);
         Assert.Null(Play.Find("Splash"));
-        
+
         Assert.Equal(Vector3.zero, Play.Hero.transform.position);
         Assert.Equal("Landing", Play.Hero.GetComponentInChildren<Animator>().state);
         Assert.True(Play.Printed("[sound] PlayerSoundMinimal: playerFallStep"));
@@ -117,7 +128,7 @@ public class StartJobTests
     {
         Play.Floor("abc");
         var map = Play.Find("MiniMap");
-        var cells = map.transform.Find("Grid").GetComponentsInChildren<DrawGenerationDebugData>();
+        var cells = map.GetComponentInChildren<GridLayoutGroup>().GetComponentsInChildren<DrawGenerationDebugData>();
         var startRoom = Play.RoomOf(RoomType.Start);
         Image Cell(Room r) => cells[r.gridY * 7 + r.gridX].image;
         Assert.Equal(Color.white, Cell(startRoom).color);
@@ -131,8 +142,9 @@ public class StartJobTests
             {
                 int x = next.gridX + (k == 0 ? -1 : k == 2 ? 1 : 0), y = next.gridY + (k == 1 ? -1 : k == 3 ? 1 : 0);
                 Assert.NotEqual(0, cells[y * 7 + x].image.color.a);
+                if (x != startRoom.gridX || y != startRoom.gridY) Assert.DoesNotContain(cells[y * 7 + x].doorImages, i => i.gameObject.activeSelf);
             }
-        var anchor = ((RectTransform)map.transform.Find("Grid")).anchoredPosition;
+        var anchor = ((RectTransform)map.GetComponentInChildren<GridLayoutGroup>().transform).anchoredPosition;
         Assert.Equal(new Vector2(20 * -(next.gridX + 1) + 10, 20 * (next.gridY + 1) - 10), anchor);
         Play.NoErrors();
     }
@@ -169,8 +181,8 @@ public class StartJobTests
 
 public class CombatJobTests
 {
-    static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => d.transform.Find("Wall").gameObject.activeSelf == false)
-        .All(d => d.transform.Find("Collision").gameObject.activeSelf);
+    static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => d != null && !Play.Part(d, "Wall").activeSelf)
+        .All(d => Play.Part(d, "Collision").activeSelf);
 
     [Fact]
     public void SwordSnapsToTheEnemyInFrontHitsEnemiesOnlyAndShakesTheCamera()
@@ -178,10 +190,17 @@ public class CombatJobTests
         Play.Floor("abc");
         var battle = Walking.GoThrough(Play.OpenDoor(Play.RoomOf(RoomType.Start)));
         Assert.Equal(RoomType.Battle, battle.roomType);
-        Play.Do("wait 4");
+        var pot = battle.GetComponentInChildren<Pot>();
+        Vector3 fromCentre = pot.transform.position - battle.transform.position;
+        Walking.WalkTo(battle.transform.position, 2);
+        Walking.WalkTo(pot.transform.position - fromCentre.normalized * 1.1f, 2);
+        Play.Do("press Attack", "wait 0.3");
+        Assert.False(Play.Part(pot, "Regular").activeSelf);
+        static Vector3 Heading(Enemy_EvilKnight k) => k.GetComponent<UnityEngine.AI.NavMeshAgent>().velocity;
+        Assert.True(Play.Until(() => Play.All<Enemy_EvilKnight>().Any(k => k.gameObject.activeInHierarchy && Heading(k) != Vector3.zero)));
         var knight = Play.All<Enemy_EvilKnight>().First(k => k.gameObject.activeInHierarchy);
         var hero = Play.Hero;
-        for (int i = 0; i < 120 && Vector3.Distance(knight.transform.position, hero.transform.position) > 1.3f; i++) Host.Frame();
+        hero.transform.position = knight.transform.position + Heading(knight).normalized * 1.2f;
         hero.transform.rotation = Quaternion.LookRotation(hero.transform.position - knight.transform.position);
         float heroHealth = hero.Stats.MinHP;
         Play.Do("press Attack", "wait 0.05");
@@ -223,7 +242,7 @@ public class CombatJobTests
         Assert.True(Play.Printed("[sound] EnvSound: onRoomClear"));
         Assert.True(Closed(battle));
         Play.Do("wait 1");
-        Assert.False(battle.doors.GetDoorArray().Any(d => d.transform.Find("Collision").gameObject.activeSelf));
+        Assert.False(battle.doors.GetDoorArray().Any(d => d != null && Play.Part(d, "Collision").activeSelf));
         Assert.True(Play.Find("ClearedBanner") != null);
         Assert.Equal("idleMusic", Play.Find("Music").GetComponent<AudioSource>().clip.name);
 

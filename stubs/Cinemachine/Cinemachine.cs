@@ -1,13 +1,13 @@
 // Stand-in for Cinemachine 2.x: virtual cameras, their noise and orbit stages, and the brain, as data holders.
-using System.Collections.Generic;
-using System.Linq;
+using System;
 using UnityEngine;
 
 namespace Cinemachine
 {
     public class NoiseSettings : ScriptableObject { }
 
-    public class CinemachineComponentBase { }
+    /// <summary>A stage of a virtual camera's pipeline, a component on the camera's object.</summary>
+    public class CinemachineComponentBase : MonoBehaviour { }
 
     public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
     {
@@ -32,16 +32,12 @@ namespace Cinemachine
     {
         public int m_Priority = 10;
         public int Priority { get => m_Priority; set => m_Priority = value; }
-        [System.NonSerialized] List<CinemachineComponentBase> stages = new List<CinemachineComponentBase>();
 
-        public T GetCinemachineComponent<T>() where T : CinemachineComponentBase, new()
-        {
-            var found = stages.OfType<T>().FirstOrDefault();
-            if (found == null) stages.Add(found = new T());
-            return found;
-        }
+        /// <summary>The stage of that kind the camera was given, else null.</summary>
+        public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => GetComponent<T>();
     }
 
+    [Serializable]
     public struct CinemachineBlendDefinition { public float m_Time; }
 
     public class CinemachineBrain : Behaviour

@@ -8,7 +8,6 @@ namespace CielaSpike
     public static class Ninja
     {
         public static readonly object JumpToUnity = new object();
-        public static readonly object JumpBack = new object();
     }
 
     public static class ThreadNinjaMonoBehaviourExtensions
@@ -28,8 +27,7 @@ namespace CielaSpike
             try { worker.Wait(); }
             catch (System.AggregateException e) { throw e.InnerException; }
             if (!worker.Result) yield break;
-            while (routine.MoveNext())
-                if (routine.Current != Ninja.JumpBack) yield return routine.Current;
+            while (routine.MoveNext()) yield return routine.Current;
         }
     }
 }

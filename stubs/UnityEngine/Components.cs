@@ -7,13 +7,12 @@ namespace UnityEngine
 {
     public class AudioClip : Object { }
     public class Sprite : Object { }
-    public class Texture : Object { }
     public class Shader : Object { }
 
+    /// <summary>Holds no geometry, so combining keeps nothing.</summary>
     public class Mesh : Object
     {
-        public int combinedCount;
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices) { combinedCount += combine.Length; }
+        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices) { }
     }
 
     public struct CombineInstance
@@ -29,12 +28,11 @@ namespace UnityEngine
         public Color color = Color.white;
         public bool enableInstancing;
         public Vector2 mainTextureOffset;
-        [NonSerialized] Dictionary<string, float> floats = new Dictionary<string, float>();
         public Material(Shader shader) { this.shader = shader; name = shader?.name ?? "Material"; }
         public Material(Material source) { name = source.name; shader = source.shader; color = source.color; enableInstancing = source.enableInstancing; }
         public void SetColor(string property, Color value) { if (property == "_Color") color = value; }
-        public void SetFloat(string property, float value) { floats[property] = value; }
-        public float GetFloat(string property) => floats.TryGetValue(property, out var v) ? v : 0;
+        /// <summary>No shader reads its properties, so none is kept.</summary>
+        public void SetFloat(string property, float value) { }
     }
 
     /// <summary>No material instancing: material and sharedMaterial are the one slot.</summary>
@@ -46,7 +44,6 @@ namespace UnityEngine
         public Material material { get => m_Material; set => m_Material = value; }
         public Material sharedMaterial { get => m_Material; set => m_Material = value; }
         public Material[] sharedMaterials => m_Material == null ? new Material[0] : new[] { m_Material };
-        public Bounds bounds => new Bounds(transform.position, transform.lossyScale);
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
@@ -86,10 +83,9 @@ namespace UnityEngine
         public float volume = 1;
         public float pitch = 1;
         public bool loop;
-        [NonSerialized] public bool isPlaying;
-        public void Play() { isPlaying = clip != null; if (clip != null) Say(clip); }
+        public void Play() { if (clip != null) Say(clip); }
         public void PlayOneShot(AudioClip oneShot) { if (oneShot != null) Say(oneShot); }
-        public void Stop() { isPlaying = false; }
+        public void Stop() { }
         void Say(AudioClip c) { if (AudioListener.volume > 0) Host.Print($"[sound] {name}: {c.name}"); }
     }
 
@@ -148,21 +144,19 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         [NonSerialized] public bool isPlaying;
-        [NonSerialized] public int playCount;
         public void Play() => Play(true);
-        public void Play(bool withChildren) { isPlaying = true; playCount++; }
+        public void Play(bool withChildren) { isPlaying = true; }
         public void Stop() => isPlaying = false;
     }
 
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
 
-    /// <summary>Holds its flags; always asleep.</summary>
+    /// <summary>Holds its flags; always asleep, so a force moves nothing.</summary>
     public class Rigidbody : Component
     {
         public bool isKinematic;
         public bool useGravity = true;
-        public Vector3 velocity;
-        public void AddForce(Vector3 force, ForceMode mode) { if (!isKinematic) velocity += force; }
+        public void AddForce(Vector3 force, ForceMode mode) { }
         public bool IsSleeping() => true;
     }
 }

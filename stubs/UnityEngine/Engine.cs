@@ -195,7 +195,6 @@ namespace UnityEngine
             frame++;
             Input.BeginFrame();
             float dt = 1f / 60f;
-            Time.unscaledDeltaTime = dt;
             Time.time += dt * Time.timeScale;
             fixedAccumulator += dt * Time.timeScale;
             while (fixedAccumulator >= Time.fixedDeltaTime - 1e-5f)

@@ -51,7 +51,6 @@ namespace UnityEngine
         public bool activeSelf => activeFlag;
         public bool activeInHierarchy => !destroyed && activeFlag && (transformRef.parent == null || transformRef.parent.gameObject.activeInHierarchy);
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -160,7 +159,6 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.owner == this && c.routine == routine);
-        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
         public static void print(object message) => Debug.Log(message);
     }

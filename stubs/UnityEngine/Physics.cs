@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's physics: colliders as world boxes, triggers, overlap queries and the character controller.
+// Stand-in for UnityEngine's physics: colliders as world boxes and spheres, triggers, overlap queries and the character controller.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,6 +43,8 @@ namespace UnityEngine
     {
         public float radius = 0.5f;
         internal override Vector3 HalfSize => new Vector3(radius, radius, radius);
+        /// <summary>The radius in the world, scaled by the largest axis.</summary>
+        internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
     }
 
     public class CapsuleCollider : Collider
@@ -63,40 +65,31 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
     }
 
-    /// <summary>Moves on a flat floor at height 0 and is stopped by solid colliders on its way, which it reports as hits.</summary>
+    /// <summary>Moves on a flat floor at height 0 up to the first solid collider on its way, which it reports as a hit.</summary>
     public class CharacterController : Collider
     {
         public float radius = 0.5f;
         public float height = 2f;
         internal override Vector3 HalfSize => new Vector3(radius, height * 0.5f, radius);
-        public bool isGrounded { get; private set; }
 
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
             Vector3 from = transform.position, to = from + motion;
             if (to.y < 0) to.y = 0;
-            isGrounded = to.y <= 0;
-            var blockers = Physics.Blocking(this, from, to);
-            if (blockers.Count > 0) to = new Vector3(from.x, to.y, from.z);
+            var blockers = Physics.Blocking(this, from, ref to);
             transform.position = to;
             foreach (var b in blockers)
                 foreach (var mb in go.components.OfType<MonoBehaviour>().ToList())
                     Engine.Call(mb, "OnControllerColliderHit", new ControllerColliderHit { collider = b });
-            return blockers.Count > 0 ? CollisionFlags.Sides : CollisionFlags.None;
         }
     }
-
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
         public Transform transform => collider?.transform;
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -116,17 +109,53 @@ namespace UnityEngine
             if (ignore) ignored.Add(Key(a, b)); else ignored.Remove(Key(a, b));
         }
 
-        public static bool GetIgnoreCollision(Collider a, Collider b) => ignored.Contains(Key(a, b));
-
-        internal static List<Collider> Blocking(CharacterController mover, Vector3 from, Vector3 to)
+        /// <summary>
+        /// The solid colliders that the move from one point to the other meets first; `to` is cut
+        /// back to just short of them. Colliders it already overlaps do not stop it.
+        /// </summary>
+        internal static List<Collider> Blocking(CharacterController mover, Vector3 from, ref Vector3 to)
         {
-            Bounds before = mover.BoundsAt(from), end = mover.BoundsAt(to);
-            Vector3 min = new Vector3(Math.Min(before.min.x, end.min.x), Math.Min(before.min.y, end.min.y), Math.Min(before.min.z, end.min.z));
-            Vector3 max = new Vector3(Math.Max(before.max.x, end.max.x), Math.Max(before.max.y, end.max.y), Math.Max(before.max.z, end.max.z));
-            var after = new Bounds((min + max) * 0.5f, max - min);
-            return colliders.Where(c => c.Live && !c.isTrigger && c != mover && !SameBody(c, mover) && !ignored.Contains(Key(c, mover)))
-                .Where(c => { var b = c.bounds; return b.Intersects(after) && !b.Intersects(before); }).ToList();
+            Bounds before = mover.BoundsAt(from);
+            Vector3 motion = to - from;
+            var entries = colliders.Where(c => c.Live && !c.isTrigger && c != mover && !SameBody(c, mover) && !ignored.Contains(Key(c, mover)) && !c.bounds.Intersects(before))
+                .Select(c => (collider: c, time: EntryTime(before, motion, c.bounds))).Where(e => e.time <= 1).ToList();
+            if (entries.Count == 0) return new List<Collider>();
+            float first = entries.Min(e => e.time), length = motion.magnitude;
+            to = from + motion * Math.Max(0, first - (length > 0 ? 0.001f / length : 0));
+            return entries.Where(e => e.time <= first + 1e-5f).Select(e => e.collider).ToList();
         }
+
+        /// <summary>The share of the motion (0..1) at which the moving box first touches the still one, above 1 if never.</summary>
+        static float EntryTime(Bounds moving, Vector3 motion, Bounds still)
+        {
+            float[] c = { moving.center.x, moving.center.y, moving.center.z }, m = { motion.x, motion.y, motion.z };
+            Vector3 lo = still.min - moving.extents, hi = still.max + moving.extents;
+            float[] min = { lo.x, lo.y, lo.z }, max = { hi.x, hi.y, hi.z };
+            float enter = 0, exit = 1;
+            for (int k = 0; k < 3; k++)
+            {
+                if (m[k] == 0)
+                {
+                    if (c[k] < min[k] || c[k] > max[k]) return 2;
+                    continue;
+                }
+                float a = (min[k] - c[k]) / m[k], b = (max[k] - c[k]) / m[k];
+                enter = Math.Max(enter, Math.Min(a, b));
+                exit = Math.Min(exit, Math.Max(a, b));
+                if (enter > exit) return 2;
+            }
+            return enter;
+        }
+
+        /// <summary>A sphere meets a collider where its centre lies within its radius of the collider's box, or of the other sphere.</summary>
+        static bool Touches(Collider c, Vector3 centre, float radius)
+        {
+            if (c is SphereCollider s) return (s.bounds.center - centre).magnitude <= s.WorldRadius + radius;
+            return (c.bounds.ClosestPoint(centre) - centre).sqrMagnitude <= radius * radius;
+        }
+
+        static bool Meet(Collider a, Collider b) =>
+            a is SphereCollider s ? Touches(b, s.bounds.center, s.WorldRadius) : b is SphereCollider t ? Touches(a, t.bounds.center, t.WorldRadius) : true;
 
         /// <summary>
         /// After each fixed step: pairs with a trigger that start or stop overlapping. As in Unity,
@@ -148,7 +177,7 @@ namespace UnityEngine
                 {
                     Collider a = live[i], b = live[j];
                     if (i == j || !(a.isTrigger || b.isTrigger) || (b.Moving && j < i) || root[i] == root[j] || ignored.Contains(Key(a, b))) continue;
-                    if (Box(i).Intersects(Box(j))) now.Add(a.isTrigger ? (a, b) : (b, a));
+                    if (Box(i).Intersects(Box(j)) && Meet(a, b)) now.Add(a.isTrigger ? (a, b) : (b, a));
                 }
             }
             var before = new HashSet<(int, int)>(touching.Select(p => Key(p.a, p.b)));
@@ -169,8 +198,7 @@ namespace UnityEngine
 
         public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
         {
-            return colliders.Where(c => c.Live && (layerMask & (1 << c.go.layer)) != 0
-                && (c.bounds.ClosestPoint(position) - position).sqrMagnitude <= radius * radius).ToArray();
+            return colliders.Where(c => c.Live && (layerMask & (1 << c.go.layer)) != 0 && Touches(c, position, radius)).ToArray();
         }
 
         public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance, int layerMask = AllLayers)
@@ -182,7 +210,7 @@ namespace UnityEngine
             {
                 float d = maxDistance * i / steps;
                 foreach (var c in OverlapSphere(origin + dir * d, radius, layerMask))
-                    if (!hits.ContainsKey(c)) hits[c] = new RaycastHit { collider = c, distance = d, point = c.ClosestPoint(origin + dir * d) };
+                    if (!hits.ContainsKey(c)) hits[c] = new RaycastHit { collider = c };
             }
             return hits.Values.ToArray();
         }

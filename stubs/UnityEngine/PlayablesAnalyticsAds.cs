@@ -13,7 +13,6 @@ namespace UnityEngine.Playables
         public double time { get; private set; }
         public PlayState state { get; private set; }
         public void Play() { time = 0; state = PlayState.Playing; }
-        public void Stop() { state = PlayState.Paused; }
         void ITick.Tick(float deltaTime)
         {
             if (state != PlayState.Playing) return;
@@ -25,18 +24,14 @@ namespace UnityEngine.Playables
 
 namespace UnityEngine.Analytics
 {
-    public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled }
-
     /// <summary>Prints each event with its data instead of sending it.</summary>
     public static class Analytics
     {
         public static bool enabled { get; set; } = true;
-        public static AnalyticsResult CustomEvent(string customEventName) => CustomEvent(customEventName, new Dictionary<string, object>());
-        public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        public static void CustomEvent(string customEventName) => CustomEvent(customEventName, new Dictionary<string, object>());
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            if (!enabled) return AnalyticsResult.AnalyticsDisabled;
-            Host.Print($"[analytics] {customEventName} {{{string.Join(", ", eventData.Select(p => $"{p.Key}: {p.Value}"))}}}");
-            return AnalyticsResult.Ok;
+            if (enabled) Host.Print($"[analytics] {customEventName} {{{string.Join(", ", eventData.Select(p => $"{p.Key}: {p.Value}"))}}}");
         }
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
     {
         internal int handle;
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
         public bool IsValid() => handle != 0;
         public GameObject[] GetRootGameObjects()
         {
@@ -33,7 +32,7 @@ namespace UnityEngine.SceneManagement
     {
         internal static List<(string name, Action build)> registered = new List<(string, Action)>();
         internal static List<Scene> loaded = new List<Scene>();
-        static readonly Scene keptScene = new Scene { handle = -1, name = "DontDestroyOnLoad", buildIndex = -1 };
+        static readonly Scene keptScene = new Scene { handle = -1, name = "DontDestroyOnLoad" };
         static Scene active, building;
         static int handles;
         static int? pendingSingle;
@@ -43,8 +42,6 @@ namespace UnityEngine.SceneManagement
         internal static Scene Kept => keptScene;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static int sceneCount => loaded.Count;
-        public static Scene GetActiveScene() => active;
 
         internal static void Reset()
         {
@@ -63,11 +60,11 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex) => pendingSingle = sceneBuildIndex;
         public static void LoadScene(string sceneName) => pendingSingle = IndexOf(sceneName);
 
+        /// <summary>Additive only, as the room loader uses it: the scene is built on a later frame.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var op = new AsyncOperation();
-            if (mode == LoadSceneMode.Single) { pendingSingle = IndexOf(sceneName); op.isDone = true; }
-            else pendingAdditive.Add((IndexOf(sceneName), op, Engine.frame));
+            pendingAdditive.Add((IndexOf(sceneName), op, Engine.frame));
             return op;
         }
 
@@ -93,7 +90,7 @@ namespace UnityEngine.SceneManagement
 
         static void Build(int index, LoadSceneMode mode)
         {
-            var scene = new Scene { handle = ++handles, name = registered[index].name, buildIndex = index };
+            var scene = new Scene { handle = ++handles, name = registered[index].name };
             loaded.Add(scene);
             if (mode == LoadSceneMode.Single) active = scene;
             building = scene;

@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
         public static float timeScale { get; set; } = 1f;
@@ -21,7 +20,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Host.Print(message?.ToString());
         public static void LogWarning(object message) => Host.Print("[warning] " + message);
-        public static void LogError(object message) => Host.Print("[error] " + message);
         public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
     }
 
@@ -34,7 +32,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => values[key] = value;
         public static void SetFloat(string key, float value) => values[key] = value;
         public static void SetString(string key, string value) => values[key] = value;
-        public static bool HasKey(string key) => values.ContainsKey(key);
         public static void DeleteKey(string key) => values.Remove(key);
     }
 
@@ -42,7 +39,6 @@ namespace UnityEngine
     {
         public static string ToJson(object obj) => Serializer.ToNode(obj, obj.GetType()).ToJsonString();
         public static T FromJson<T>(string json) => (T)Serializer.FromNode(JsonNode.Parse(json), typeof(T), null);
-        public static void FromJsonOverwrite(string json, object target) => Serializer.FromNode(JsonNode.Parse(json), target.GetType(), target);
     }
 
     public static class Resources
@@ -65,8 +61,6 @@ namespace UnityEngine
             Serializer.FromNode(node, type, asset);
             return asset;
         }
-
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
 
         /// <summary>An object reference read from JSON: a registered asset of that name, else a blank one.</summary>
         internal static Object Find(string name, Type type)

@@ -81,12 +81,9 @@ namespace UnityEngine
             set => localRotation = parentRef == null ? value : Quaternion.Inverse(parentRef.rotation) * value;
         }
         public Vector3 lossyScale { get { Clean(); return worldScale; } }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale;
@@ -102,16 +99,7 @@ namespace UnityEngine
             Vector3 d = worldPosition - position;
             if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d);
         }
-        public void LookAt(Transform target) => LookAt(target.position);
         public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
-        /// <summary>A child by name, or a descendant by a path such as "Objects/Door".</summary>
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (var part in path.Split('/'))
-                if ((t = t.children.Find(c => c.go.name == part)) == null) return null;
-            return t;
-        }
     }
 
     public class RectTransform : Transform
