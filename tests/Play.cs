@@ -48,6 +48,9 @@ public static class Play
     public static GameObject Find(string name) => Host.Find(name);
     /// <summary>The part of that name in the object, active or not.</summary>
     public static GameObject Part(Component of, string name) => of.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+    /// <summary>Every door of the room that is not a wall has its collision up.</summary>
+    public static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => d != null && !Part(d, "Wall").activeSelf)
+        .All(d => Part(d, "Collision").activeSelf);
     public static int Loaded(string scene) => Host.Lines.Count(l => l == "[scene] loaded " + scene);
     public static IEnumerable<T> All<T>() where T : Component => Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null);
     public static Room RoomOf(RoomType type) => All<Room>().First(r => r.roomType == type);

@@ -11,9 +11,6 @@ public class RoomJobTests
         Object.Instantiate(Example.Prefabs.Assets.prefabDamageVolume, target.transform.position, Quaternion.identity)
             .Configure(damage, 0, 0.1f, 1f, "Enemy", Play.Hero.gameObject);
 
-    static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => d != null && !Play.Part(d, "Wall").activeSelf)
-        .All(d => Play.Part(d, "Collision").activeSelf);
-
     [Fact]
     public void BossIntroFightMinionsAndDeathOpenThePortal()
     {
@@ -58,7 +55,7 @@ public class RoomJobTests
         Play.Do("wait 1", "key 1");
         Assert.True(Play.Until(() => Play.Find("LevelPortal") != null, 4));
         Assert.True(Play.Printed("[sound] EnvSound: onRoomClear"));
-        Assert.False(Closed(room));
+        Assert.False(Play.Closed(room));
         Play.NoErrors();
     }
 
@@ -180,7 +177,7 @@ public class RoomJobTests
         Assert.True(powerup.gameObject.activeSelf);
         Assert.Null(Play.Find("OtherRealm"));
         Walking.WalkTo(room.transform.position + new Vector3(0.5f, 0, 0.5f), 3);
-        Assert.True(Closed(room));
+        Assert.True(Play.Closed(room));
         Play.Do("wait 1");
         Assert.Equal(2, Vector3.Distance(bridgeAt, bridge.transform.position), 2);
         Walking.WalkTo(powerup.transform.position, 2);
@@ -196,7 +193,7 @@ public class RoomJobTests
         Assert.NotNull(Play.Find("Reward"));
         Assert.Null(Play.Find("OtherRealm"));
         Play.Do("wait 2");
-        Assert.False(Closed(room));
+        Assert.False(Play.Closed(room));
         Play.NoErrors();
     }
 }

@@ -181,9 +181,6 @@ public class StartJobTests
 
 public class CombatJobTests
 {
-    static bool Closed(Room room) => room.doors.GetDoorArray().Where(d => d != null && !Play.Part(d, "Wall").activeSelf)
-        .All(d => Play.Part(d, "Collision").activeSelf);
-
     [Fact]
     public void SwordSnapsToTheEnemyInFrontHitsEnemiesOnlyAndShakesTheCamera()
     {
@@ -226,7 +223,7 @@ public class CombatJobTests
         var battle = Walking.GoThrough(door);
         var hero = Play.Hero;
         Assert.True(Vector3.Distance(hero.transform.position, battle.transform.position) < 4, hero.transform.position + " " + battle.transform.position);
-        Assert.True(Closed(battle));
+        Assert.True(Play.Closed(battle));
         Assert.True(Play.Printed("[sound] EnvSound: doorClose") && Play.Printed("[sound] Music: battleMusic"));
         Assert.False(start.transform.GetChild(0).gameObject.activeSelf);
         Assert.True(battle.transform.GetChild(0).gameObject.activeSelf);
@@ -240,7 +237,7 @@ public class CombatJobTests
 
         Play.Do("key 1", "wait 0.5");
         Assert.True(Play.Printed("[sound] EnvSound: onRoomClear"));
-        Assert.True(Closed(battle));
+        Assert.True(Play.Closed(battle));
         Play.Do("wait 1");
         Assert.False(battle.doors.GetDoorArray().Any(d => d != null && Play.Part(d, "Collision").activeSelf));
         Assert.True(Play.Find("ClearedBanner") != null);
@@ -249,7 +246,7 @@ public class CombatJobTests
         var returned = Walking.GoThrough(battle.doors.GetClosestDoor(hero.transform.position));
         Assert.Same(start, returned);
         Walking.GoThrough(Play.OpenDoor(start));
-        Assert.False(Closed(battle));
+        Assert.False(Play.Closed(battle));
         Play.NoErrors();
     }
 }

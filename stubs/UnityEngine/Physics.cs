@@ -117,8 +117,9 @@ namespace UnityEngine
         {
             Bounds before = mover.BoundsAt(from);
             Vector3 motion = to - from;
-            var entries = colliders.Where(c => c.Live && !c.isTrigger && c != mover && !SameBody(c, mover) && !ignored.Contains(Key(c, mover)) && !c.bounds.Intersects(before))
-                .Select(c => (collider: c, time: EntryTime(before, motion, c.bounds))).Where(e => e.time <= 1).ToList();
+            var entries = colliders.Where(c => c.Live && !c.isTrigger && c != mover && !SameBody(c, mover) && !ignored.Contains(Key(c, mover)))
+                .Select(c => (collider: c, box: c.bounds)).Where(c => !c.box.Intersects(before))
+                .Select(c => (c.collider, time: EntryTime(before, motion, c.box))).Where(e => e.time <= 1).ToList();
             if (entries.Count == 0) return new List<Collider>();
             float first = entries.Min(e => e.time), length = motion.magnitude;
             to = from + motion * Math.Max(0, first - (length > 0 ? 0.001f / length : 0));
