@@ -79,7 +79,7 @@ public class CameraManager : AppBase , IDamageable
 	IEnumerator ApplyHitShakeCoroutine(float _seconds)
 	{
 		//enable camera
-		swingCamera.gameObject.SetActive(true);
+		hitCamera.gameObject.SetActive(true);
 		hitCamera.Priority = 200;
 
 		//wait the specified seconds
@@ -87,7 +87,7 @@ public class CameraManager : AppBase , IDamageable
 
 		//lower priority, deactivate
 		hitCamera.Priority = 0;
-		swingCamera.gameObject.SetActive(false);
+		hitCamera.gameObject.SetActive(false);
 	}
 
 	IEnumerator ApplySwingShakeCoroutine(float _seconds)

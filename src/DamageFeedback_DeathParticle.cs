@@ -58,7 +58,7 @@ public class DamageFeedback_DeathParticle : AppBase, IDamageable
 
 		// Plays loops random instances, one every 0.01 to 0.05 seconds; the same instance can be
 		// picked more than once.
-		for(int i = 0; i < loops;i++) {
+		for(int i = 0; i < loops && particleInstances.Count > 0;i++) {
 
 			yield return new WaitForSeconds(Random.Range(0.01f, 0.05f));
 

@@ -54,7 +54,7 @@ public class DamageFeedback_Invulnerable : AppBase, IInvulnerable {
 
 	IEnumerator SetMaterialInvis() {
 		//wait until default material is asigned (it's a bit buggy do to the unity gpu instancing)
-		yield return new WaitUntil(() => renderer.material == startMaterial);
+		yield return new WaitUntil(() => renderer.sharedMaterial == startMaterial);
 		//wait additional time, so hit material appeard (to not overwrite it)
 		yield return new WaitForSeconds(0.2f);
 

@@ -6,6 +6,7 @@ public class DamagePit : DamageVolume
 {
     [SerializeField]
     private GameObject teleportLocations;
+    private IEnumerator invulnerableWait;
 
     private void Awake()
     {
@@ -17,7 +18,8 @@ public class DamagePit : DamageVolume
     {
         if(other.gameObject.tag == "Player")
         {
-            StartCoroutine(IsPlayerInvulnerable(other.GetComponent<Stats>()));
+            invulnerableWait = IsPlayerInvulnerable(other.GetComponent<Stats>());
+            StartCoroutine(invulnerableWait);
         }
     }
     //check if the player is currently flashing and wait
@@ -31,7 +33,11 @@ public class DamagePit : DamageVolume
     }
     public void OnTriggerExit(Collider other)
     {
-        StopAllCoroutines();
+        // Only the wait stops; a warp already requested still runs.
+        if(other.gameObject.tag == "Player" && invulnerableWait != null)
+        {
+            StopCoroutine(invulnerableWait);
+        }
     }
 
     //reimplemented due to different behavior i.e, no invulnerability on impact

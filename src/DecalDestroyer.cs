@@ -18,6 +18,7 @@ public class DecalDestroyer : MonoBehaviour
 	void OnEnable()
 	{
 		StopAllCoroutines();
+		decalMaterial.DOKill();
 		StartCoroutine(Fade());
 	}
 

@@ -159,7 +159,7 @@ public class Enemy_Skully : EnemyBase, IDamageable
 
         // Pushes the pieces away from the last hit point, with some random spread.
         Vector3 randDir = Random.insideUnitSphere * 7f + (transform.position - lastHitLocation);
-        randDir.y = Mathf.Clamp(randDir.y, 0f, -0.5f);
+        randDir.y = Mathf.Clamp(randDir.y, 0f, 0.5f);
 
         for (int i = 0; i < rigidBodys.Length; i++)
         {

@@ -12,9 +12,8 @@ public class FollowObject : MonoBehaviour {
 
 	private void Update() {
 		// World position, so the offset uses world axes, not the target's rotation.
-		Vector3 localPosition = targetObject.transform.position;
+		Vector3 localPosition = targetObject.transform.position + offset;
 		localPosition.y = transform.position.y;
-		localPosition += offset;
 
 		// Both objects may move in Update, so this can trail one frame.
 		transform.position = localPosition;

@@ -133,7 +133,7 @@ public class LevelDataGenerator : AppBase
     }
 
     private IntVector2 GetRandomPosition() {
-        return new IntVector2(rnd.Next(0, gridSize.y - 1), rnd.Next(0, gridSize.x - 1));
+        return new IntVector2(rnd.Next(0, gridSize.x), rnd.Next(0, gridSize.y));
     }
 
     private bool IsValidLocation(IntVector2 _location)
@@ -221,6 +221,7 @@ public class LevelDataGenerator : AppBase
                 if (specialRooms[i].maxSegments == 0)
                 {
                     specialRooms.Remove(specialRooms[i]);
+                    i--;
                 }
             }
         }
@@ -246,7 +247,7 @@ public class LevelDataGenerator : AppBase
                             RoomType roomInNeighbour;//RoomType of currently checked neighbour
 
                             //If not current neighbour
-                            if (IsValidLocation(new IntVector2(i + x, j + y)) && (x + y != 0))
+                            if (IsValidLocation(new IntVector2(j + y, i + x)) && (x != 0 || y != 0))
                             {
                                 roomInNeighbour = rooms[i + x, j + y].roomType;
                             }                          
@@ -316,6 +317,7 @@ public class LevelDataGenerator : AppBase
         startPosition = GetRandomCornerPosition();
 
         //Calculate End
+        endPosition = startPosition;
         while (IntVector2.Distance(startPosition, endPosition) < 3)
         {
             // The boss stays at least 3 away from the start. In a small dungeon it may be any
@@ -444,7 +446,7 @@ public class LevelDataGenerator : AppBase
                         }
 
                         //Check if valid and if on same axis
-                        if (IsValidLocation(new IntVector2(i + x, j + y)) && x * y == 0)
+                        if (IsValidLocation(new IntVector2(j + y, i + x)) && x * y == 0)
                         {
                             //Check that it isn't corner or secret
                             RoomType roomInNeighbour = rooms[i + x, j + y].roomType;

@@ -35,7 +35,7 @@ public class LevelMiniMap : AppBase, IReactToRoom, IRecieveLevelData
 
     public void OnDataGenerated(RoomData[,] _roomData, System.Random _rnd, string _seed, IntVector2 _startLocation)
     {
-        gridSize = new IntVector2(_roomData.GetLength(0), _roomData.GetLength(1));
+        gridSize = new IntVector2(_roomData.GetLength(1), _roomData.GetLength(0));
         // Every grid array here is indexed [y, x].
         exploredRooms = new bool[gridSize.y, gridSize.x];
         gridRect = gridLayout.GetComponent<RectTransform>();
@@ -95,7 +95,7 @@ public class LevelMiniMap : AppBase, IReactToRoom, IRecieveLevelData
         // half cells.
         targetPos.x = gridLayout.cellSize.x * -(_location.x + 1) + gridLayout.cellSize.x * 0.5f;
         targetPos.y = gridLayout.cellSize.y * (_location.y + 1) - gridLayout.cellSize.y * 0.5f;
-        gridRect.DOAnchorPos(targetPos, 0.15f);
+        gridRect.DOAnchorPos(targetPos, _instant ? 0 : 0.15f);
 
         // Marking the room explored makes later DisplayRoom calls give it the revealed colour
         // instead of the hidden one.

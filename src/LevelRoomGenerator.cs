@@ -51,6 +51,11 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
+    private void OnDestroy()
+    {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     private void OnSceneLoaded(Scene _scene, LoadSceneMode _mode)
     {
         loadedScenes.Add(_scene);
@@ -74,7 +79,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         // A separate stream for room Init keeps those draws from shifting the scene picks made
         // with rnd, and the reverse.
         rndRoom = new System.Random(_seed.StableHashCode());
-        allRooms = new Room[_roomData.GetLength(1), _roomData.GetLength(0)];
+        allRooms = new Room[_roomData.GetLength(0), _roomData.GetLength(1)];
         startLocation = _startLocation;
         roomData = _roomData;
 
@@ -108,9 +113,9 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
         }
 
         //Link all previously generated rooms together
-        for (int i = 0; i < roomData.GetLength(1); i++)
+        for (int i = 0; i < roomData.GetLength(0); i++)
         {
-            for (int j = 0; j < roomData.GetLength(0); j++)
+            for (int j = 0; j < roomData.GetLength(1); j++)
             {
                 // Linking runs only after every room is loaded, so each neighbour lookup sees the
                 // final grid.
@@ -127,16 +132,16 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
                             switch (k)
                             {
                                 case 0:
-                                    LinkDoors(k, new IntVector2(i, j - 1), allRoomDoors[k]);
+                                    LinkDoors(k, new IntVector2(j - 1, i), allRoomDoors[k]);
                                     break;
                                 case 1:
-                                    LinkDoors(k, new IntVector2(i - 1, j), allRoomDoors[k]);
+                                    LinkDoors(k, new IntVector2(j, i - 1), allRoomDoors[k]);
                                     break;
                                 case 2:
-                                    LinkDoors(k, new IntVector2(i, j + 1), allRoomDoors[k]);
+                                    LinkDoors(k, new IntVector2(j + 1, i), allRoomDoors[k]);
                                     break;
                                 case 3:
-                                    LinkDoors(k, new IntVector2(i + 1, j), allRoomDoors[k]);
+                                    LinkDoors(k, new IntVector2(j, i + 1), allRoomDoors[k]);
                                     break;
                                 default:
                                     break;
@@ -166,12 +171,12 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
     private void LinkDoors(int _doorIndex, IntVector2 _location, Door _door)
     {
         // An out-of-range or unloaded neighbour leaves the door untouched.
-        if (!IsLocationValid(_location) || allRooms[_location.x, _location.y] == null) return;
+        if (!IsLocationValid(_location) || allRooms[_location.y, _location.x] == null) return;
 
-        Door oppositeDoor = allRooms[_location.x, _location.y].doors.GetDoorOpposite(_doorIndex);
+        Door oppositeDoor = allRooms[_location.y, _location.x].doors.GetDoorOpposite(_doorIndex);
 
         //Turn door into warppoint
-        _door.SetType(allRooms[_location.x, _location.y].roomType);
+        _door.SetType(allRooms[_location.y, _location.x].roomType);
 
         if (oppositeDoor == null) return;
 
@@ -284,7 +289,7 @@ public class LevelRoomGenerator : AppBase, IRecieveLevelData
 
     private bool IsLocationValid(IntVector2 _location)
     {
-        return _location.y < roomData.GetLength(1) && _location.x < roomData.GetLength(0) && _location.x >= 0 && _location.y >= 0;
+        return _location.y < roomData.GetLength(0) && _location.x < roomData.GetLength(1) && _location.x >= 0 && _location.y >= 0;
     }
 
     private enum RoomDoorAlignment

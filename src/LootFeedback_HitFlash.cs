@@ -80,7 +80,7 @@ public class LootFeedback_HitFlash : AppBase, IListenToInventory
     public void OnCoinCountChange(int _coinCount) {}
     public void OnRetrievePowerup(Powerup_Data _data, bool _fromSave)
     {
-        if (!_fromSave)
+        if (!_fromSave && renderer != null)
         {
             StartCoroutine(hitFlash());
         }

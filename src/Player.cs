@@ -40,6 +40,7 @@ public class Player : AppBase, IDamageable, IDamageCallback
     [SerializeField]
     GameObject sword;
     Animation swordAnimation;
+    IEnumerator swordCoroutine;
 
     bool isAttacking;
     bool isRolling;
@@ -257,8 +258,9 @@ public class Player : AppBase, IDamageable, IDamageCallback
         velocityMultiplier *= 1.5f;
         leftAttack = !leftAttack;
 
-        StopCoroutine(DisplaySword());
-        StartCoroutine(DisplaySword());
+        if (swordCoroutine != null) StopCoroutine(swordCoroutine);
+        swordCoroutine = DisplaySword();
+        StartCoroutine(swordCoroutine);
         CameraManager.Instance.ApplySwingShake(0.5f);
     }
 
@@ -399,6 +401,7 @@ public class Player : AppBase, IDamageable, IDamageCallback
 		// Stops any running roll, attack or hit coroutine so none of them can give control back
 		// during the warp.
 		StopAllCoroutines();
+		ActivateSword(false);
 		StartCoroutine(WarpCoroutine(_targetLocation, _isRoomWarp));
 	}
 
@@ -457,6 +460,7 @@ public class Player : AppBase, IDamageable, IDamageCallback
         ScreenFadeManager.Instance.Fade(0.2f);
         SetVisible(true);
         StopAllCoroutines();
+        ActivateSword(false);
         StartCoroutine(WalkToCoroutine(_position));
     }
 
@@ -468,9 +472,9 @@ public class Player : AppBase, IDamageable, IDamageCallback
         transform.LookAt(_position);
         var tweener = transform.DOMove(_position, 0.5f);
 
-        while (!tweener.IsPlaying())
+        while (tweener.IsPlaying())
         {
-            animator.SetFloat("MovementSpeed", tweener.ElapsedPercentage(true) - 1);
+            animator.SetFloat("MovementSpeed", 1 - tweener.ElapsedPercentage(true));
             yield return null;
         }
         yield return new WaitUntil(() => !tweener.IsPlaying());

@@ -34,6 +34,9 @@ public class Player_InventoryIndicator : AppBase, IListenToInventory
         // Powerups restored from a save get an icon but no announcement.
         if (!_fromSave)
         {
+            // A newer announcement takes over from one still showing.
+            StopAllCoroutines();
+            powerupText.DOKill();
             StartCoroutine(DisplayPowerupText(_data.powerupText));
         }
     }

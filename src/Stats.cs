@@ -49,8 +49,8 @@ public class Stats : AppBase
         //store invulnerable interface
         if (canBecomeInvulnerable)
         {
-            // Left null when canBecomeInvulnerable is off; SetInvulnerable builds it on the first
-            // call.
+            // Left null when canBecomeInvulnerable is off; AddListener or SetInvulnerable builds it
+            // when first needed.
             iInvulnerableInterfaces = new List<IInvulnerable>(GetComponentsInChildren<IInvulnerable>(true));
         }
 
@@ -59,8 +59,6 @@ public class Stats : AppBase
 
         //get first located childd collider
         collider = gameObject.GetComponentInChildren<Collider>();
-        // hasInterface is set only here, so listeners added later through AddListener are not
-        // notified when it is false.
         if (!hasInterface)
         {   //if a stats component is somehow attached with no class that implements IDamageable send a error
             Debug.LogFormat("{0} has a stats component, but no component uses the IDamageable interface.", gameObject.name);
@@ -72,6 +70,7 @@ public class Stats : AppBase
         if (_iDamageable != null)
         {
             this.iDamageableInterfaces.Add(_iDamageable);
+            hasInterface = true;
         }
         if (_iHealable != null)
         {
@@ -79,6 +78,7 @@ public class Stats : AppBase
         }
         if (_iInvulnerable != null)
         {
+            if (iInvulnerableInterfaces == null) iInvulnerableInterfaces = new List<IInvulnerable>();
             this.iInvulnerableInterfaces.Add(_iInvulnerable);
         }
     }
@@ -90,7 +90,8 @@ public class Stats : AppBase
         {
             Debug.LogFormat("The stats component of {0} does not have canBecomeInvulnerable set as true.", this.transform.root);
             // This search skips inactive children, unlike Awake, which includes them.
-            this.iInvulnerableInterfaces = new List<IInvulnerable>(GetComponentsInChildren<IInvulnerable>());
+            if (iInvulnerableInterfaces == null) iInvulnerableInterfaces = new List<IInvulnerable>();
+            this.iInvulnerableInterfaces.AddRange(GetComponentsInChildren<IInvulnerable>());
             this.canBecomeInvulnerable = true;
         }
 

@@ -8,7 +8,7 @@ public class FightJobTests
 {
     static Room Battle()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var room = Play.All<Room>().Where(r => r.roomType == RoomType.Battle).OrderBy(r => r.transform.position.magnitude).First();
         Play.Enter(room, 1.2f);
         Walking.WalkTo(room.transform.position, 1);
@@ -66,6 +66,7 @@ public class FightJobTests
         Assert.Equal(new[] { "heartFull", "heartFull", "heartHalf" }, hearts.Select(h => h.sprite.name));
         Assert.True(hero.Stats.Invulnerable);
         Assert.Equal(200, Play.Find("CM Hit").GetComponent<Cinemachine.CinemachineVirtualCamera>().Priority);
+        Assert.Null(Play.Find("CM Swing"));
         Assert.True(Play.Find("DamageIndicator") != null);
         Play.Do("wait 0.1");
         Assert.True(Play.Find("DamageIndicator").GetComponent<CanvasGroup>().alpha > 0);
@@ -73,6 +74,7 @@ public class FightJobTests
         Assert.Equal("invisShader", Play.Find("HeroBody").GetComponent<Renderer>().material.shader.name);
         Play.Do("wait 0.8");
         Assert.False(hero.Stats.Invulnerable);
+        Assert.Null(Play.Find("CM Hit"));
         Assert.Equal("Hero", Play.Find("HeroBody").GetComponent<Renderer>().material.name);
         Assert.Null(Play.Find("DamageIndicator"));
         for (int i = 0; i < 1200 && hero.Stats.MinHP > 1; i++) Host.Frame();

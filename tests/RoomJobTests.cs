@@ -14,7 +14,7 @@ public class RoomJobTests
     [Fact]
     public void BossIntroFightMinionsAndDeathOpenThePortal()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var room = Play.RoomOf(RoomType.Boss);
         Play.Enter(room, 1);
         var hero = Play.Hero;
@@ -62,7 +62,7 @@ public class RoomJobTests
     [Fact]
     public void CoinsKeysAndHeartsArePickedUpAndKeysOpenLockedDoorsAndChests()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var hero = Play.Hero;
         Vector3 at = hero.transform.position;
         Object.Instantiate(Example.Prefabs.Coin, at + new Vector3(-2, 1, 0), Quaternion.identity);
@@ -104,7 +104,7 @@ public class RoomJobTests
     [Fact]
     public void PowerupsAddTheirStatsOnTopAndShowOnTheHud()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var hero = Play.Hero;
         var treasure = Play.RoomOf(RoomType.Treasure);
         var powerup = treasure.GetComponentInChildren<Powerup>();
@@ -131,7 +131,7 @@ public class RoomJobTests
     [Fact]
     public void ShopPedestalSellsItsItemOnceForEnoughCoins()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var hero = Play.Hero;
         var shop = Play.RoomOf(RoomType.Shop);
         Play.Enter(shop);
@@ -166,7 +166,7 @@ public class RoomJobTests
     [Fact]
     public void GauntletClosesShowsThePowerupThenRunsItsWavesAndRewards()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var hero = Play.Hero;
         var room = Play.RoomOf(RoomType.Gauntlet);
         Play.Enter(room);

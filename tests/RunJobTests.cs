@@ -16,7 +16,7 @@ public class RunJobTests
     [Fact]
     public void PortalLeadsToATougherFloorOfTheSameSeedCarryingTheHeroOver()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var first = Floor();
         Play.Do("key 4", "key 5", "key 5", "key 3");
         HitHero(0.5f);
@@ -34,7 +34,7 @@ public class RunJobTests
         Play.Do("wait 11");
 
         Assert.Equal(1, PlayerPrefs.GetInt("lv"));
-        Assert.Equal("SHOP", PlayerPrefs.GetString("Seed"));
+        Assert.Equal("SHOP36", PlayerPrefs.GetString("Seed"));
         Assert.NotEqual(first, Floor());
         var hero = Play.Hero;
         Assert.Equal(2.5f, hero.Stats.MinHP);
@@ -50,7 +50,7 @@ public class RunJobTests
     [Fact]
     public void DeathStopsTheHeroPlaysItsEffectsReportsAndOffersRestartAndMenu()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var hero = Play.Hero;
         Play.Do("key 5");
         HitHero(5);
@@ -59,7 +59,7 @@ public class RunJobTests
         Assert.False(Player.isAlive);
         Assert.Equal("Death", hero.GetComponentInChildren<Animator>().state);
         Assert.True(Play.Printed("[sound] EnvSound: sound_Defeat") && Play.Printed("[sound] Music: defeatMusic"));
-        Assert.True(Play.Printed("[analytics] PlayerDeath {time: 0, coins: 1, keys: 0, powerups: 0, level: 0, seed: SHOP}"));
+        Assert.True(Play.Printed("[analytics] PlayerDeath {time: 0, coins: 1, keys: 0, powerups: 0, level: 0, seed: SHOP36}"));
         Assert.Equal(200, Play.Find("DeathCamera").GetComponent<Cinemachine.CinemachineVirtualCamera>().m_Priority);
         Assert.Equal(3, Play.All<Cinemachine.CinemachineBrain>().Single().m_DefaultBlend.m_Time);
         Assert.Null(Play.Find("Controls"));
@@ -70,13 +70,13 @@ public class RunJobTests
         Assert.Equal(0, Play.All<UnityStandardAssets.CinematicEffects.TonemappingColorGrading>().Single().colorGrading.basics.saturation, 2);
         Assert.Equal(0, Play.Part(hero, "HUD").GetComponent<CanvasGroup>().alpha);
         var menu = Play.Find("GameOverMenu");
-        Assert.Equal("SHOP", menu.GetComponentInChildren<TMP_Text>().text);
+        Assert.Equal("SHOP36", menu.GetComponentInChildren<TMP_Text>().text);
         Assert.True(menu.GetComponent<CanvasGroup>().alpha > 0.5f);
         Assert.True(Play.Find("Restart").GetComponent<Button>().interactable);
 
         Play.Do("press Restart", "wait 11");
         Assert.Equal(2, Play.Loaded("Dungeon"));
-        Assert.NotEqual("SHOP", PlayerPrefs.GetString("Seed"));
+        Assert.NotEqual("SHOP36", PlayerPrefs.GetString("Seed"));
         Assert.Equal(8, PlayerPrefs.GetString("Seed").Length);
         Assert.True(Player.isAlive);
         HitHero(5);
@@ -88,7 +88,7 @@ public class RunJobTests
     [Fact]
     public void GoingToTheBackgroundPausesUnlessDeadAndResumeResumes()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         Play.Do("pause");
         Assert.Equal(0, Time.timeScale);
         Assert.Null(Play.Find("Controls"));
@@ -109,13 +109,15 @@ public class RunJobTests
     [Fact]
     public void PitHurtsAndWarpsTheHeroToTheNearestSafeSpot()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var start = Play.RoomOf(RoomType.Start);
         var pit = start.GetComponentInChildren<DamagePit>();
         var hero = Play.Hero;
-        Walking.WalkTo(pit.transform.position, 3);
+        // Walking back out as soon as control returns still ends at the safe spot.
+        Play.Do("stick 0.7 0.7", "wait 1.1", "stick 0 0", "stick -1 0", "wait 0.4", "stick 0 0");
         Assert.Equal(2.5f, hero.Stats.MinHP);
         Vector3 fell = hero.transform.position;
+        Assert.True(Vector3.Distance(fell, pit.transform.position) > 1.5f);
         Play.Do("wait 2");
         var nearest = Play.Part(start, "SafeSpots").transform.Cast<Transform>().OrderBy(t => Vector3.Distance(t.position, fell)).First();
         Assert.Equal(nearest.position, hero.transform.position);
@@ -140,7 +142,7 @@ public class RunJobTests
     [Fact]
     public void DebugKeysHitRestartTheRoomAndGivePowerupsKeysAndCoins()
     {
-        Play.Floor("shop");
+        Play.Floor("shop36");
         var hero = Play.Hero;
         Play.Do("key 3", "key 4", "key 5");
         Assert.Single(hero.Inventory.saveData.powerupIDs);
@@ -165,7 +167,7 @@ public class RunJobTests
         Play.Find("Seed").GetComponent<InputField>().OnPressedEvent += () => pressed = true;
         Play.Do("press Seed");
         Assert.True(pressed);
-        Play.Do("type shop", "press Start");
+        Play.Do("type shop36", "press Start");
         Assert.True(Play.Until(() => Play.Hero != null, 5));
         Host.Frame();
         var hero = Play.Hero;

@@ -47,7 +47,7 @@ public class StartJobTests
     [Fact]
     public void FloorFollowsTheRulesAndRepeatsForTheSameSeed()
     {
-        Play.Floor("abc");
+        Play.Floor("abc3");
         var grid = Play.Grid;
         var cells = grid.Cast<RoomData>().ToList();
         var start = cells.Single(c => c.roomType == RoomType.Start).location;
@@ -60,19 +60,24 @@ public class StartJobTests
         var first = DebugGrid();
         Assert.Contains("Start", first.Select(s => s.TrimEnd('0', '1')));
 
-        Play.Floor("abc");
+        Play.Floor("abc3");
         Assert.Equal(first, DebugGrid());
         Play.Floor(null);
         Assert.Equal(8, PlayerPrefs.GetString("Seed").Length);
         Assert.NotEqual(first, DebugGrid());
         Play.NoErrors();
+
+        // A start far from the origin corner still gets a boss room of its own draw.
+        Play.Floor("abc");
+        Assert.Equal(RoomType.Start, Play.Grid[0, 6].roomType);
+        Assert.NotEqual(RoomType.Boss, Play.Grid[0, 0].roomType);
     }
 
     [Fact]
     public void FloorIsBuiltOneRoomSceneACellWithDoorsFittedLinkedAndTyped()
     {
         Play.Menu();
-        Play.Do("type abc", "press Start", "wait 2.2");
+        Play.Do("type abc3", "press Start", "wait 2.2");
         var slider = Play.Find("Progress").GetComponent<Slider>();
         Assert.Equal(49, slider.maxValue);
         Assert.InRange(slider.value, 1, 48);
@@ -124,9 +129,34 @@ public class StartJobTests
     }
 
     [Fact]
+    public void FloorOnAGridWiderThanTallIsGeneratedBuiltLinkedAndMapped()
+    {
+        Play.Menu();
+        SceneManager.sceneLoaded += (scene, mode) => { if (scene.name == "Dungeon") Play.All<LevelDataGenerator>().Single().gridSize = new IntVector2(7, 4); };
+        Play.Do("type gauntlet116", "press Start", "wait 11");
+        Play.NoErrors();
+        var grid = Play.Grid;
+        Assert.Equal((4, 7), (grid.GetLength(0), grid.GetLength(1)));
+        var rooms = Play.All<Room>().ToList();
+        Assert.Equal(grid.Cast<RoomData>().Count(c => c.roomType != RoomType.Empty), rooms.Count);
+        foreach (var room in rooms)
+        {
+            Assert.Equal(grid[room.gridY, room.gridX].roomType, room.roomType);
+            for (int k = 0; k < 4; k++)
+                if (grid[room.gridY, room.gridX].doors[k])
+                    Assert.NotNull(Play.Field<Transform>(room.doors.GetDoor(k).GetComponentInChildren<TeleportVolume>(true), "targetPosition"));
+        }
+        var cells = Play.Find("MiniMap").GetComponentInChildren<GridLayoutGroup>().GetComponentsInChildren<DrawGenerationDebugData>();
+        var start = Play.RoomOf(RoomType.Start);
+        Assert.Equal(28, cells.Length);
+        Assert.Equal(Color.white, cells[start.gridY * 7 + start.gridX].image.color);
+        Assert.NotNull(Play.Hero);
+    }
+
+    [Fact]
     public void MinimapLightsTheRoomEnteredShowsItsNeighboursAndCentresOnIt()
     {
-        Play.Floor("abc");
+        Play.Floor("abc3");
         var map = Play.Find("MiniMap");
         var cells = map.GetComponentInChildren<GridLayoutGroup>().GetComponentsInChildren<DrawGenerationDebugData>();
         var startRoom = Play.RoomOf(RoomType.Start);
@@ -152,7 +182,7 @@ public class StartJobTests
     [Fact]
     public void JoystickMovesAndTurnsTheHeroRollDodgesAndIdleAnimationsPlay()
     {
-        Play.Floor("abc");
+        Play.Floor("abc3");
         var hero = Play.Hero;
         Play.Do("stick 1 0", "wait 0.1");
         float early = hero.transform.position.x;
@@ -184,7 +214,7 @@ public class CombatJobTests
     [Fact]
     public void SwordSnapsToTheEnemyInFrontHitsEnemiesOnlyAndShakesTheCamera()
     {
-        Play.Floor("abc");
+        Play.Floor("abc3");
         var battle = Walking.GoThrough(Play.OpenDoor(Play.RoomOf(RoomType.Start)));
         Assert.Equal(RoomType.Battle, battle.roomType);
         var pot = battle.GetComponentInChildren<Pot>();
@@ -217,7 +247,7 @@ public class CombatJobTests
     [Fact]
     public void DoorsWarpTheHeroInBattlesCloseThemUntilEveryEnemyIsDeadAndClearedRoomsStayOpen()
     {
-        Play.Floor("abc");
+        Play.Floor("abc3");
         var start = Play.RoomOf(RoomType.Start);
         var door = Play.OpenDoor(start);
         var battle = Walking.GoThrough(door);

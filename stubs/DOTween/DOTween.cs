@@ -38,6 +38,11 @@ namespace DG.Tweening
             return t;
         }
 
+        internal static void Kill(UnityEngine.Object target)
+        {
+            foreach (var t in tweens) if (ReferenceEquals(t.target, target)) t.playing = false;
+        }
+
         internal static void Update()
         {
             foreach (var t in tweens.ToList())
@@ -73,6 +78,10 @@ namespace DG.Tweening
 
         public static Tweener DOColor(this Material target, Color endValue, float duration)
         { Color from = target.color; return TweenEngine.Start(target, duration, k => target.color = Color.Lerp(from, endValue, k)); }
+
+        public static void DOKill(this Component target) => TweenEngine.Kill(target);
+
+        public static void DOKill(this Material target) => TweenEngine.Kill(target);
 
         public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
         { Vector3 from = target.position; return TweenEngine.Start(target, duration, k => target.position = Vector3.Lerp(from, endValue, k)); }
