@@ -11,7 +11,7 @@ public class Stats : AppBase
 
     protected List<IDamageable> iDamageableInterfaces;
     protected List<IHealable> iHealableInterfaces;
-    protected List<IInvulnerable> iInvulnerableInterfaces;
+    protected List<IInvulnerable> iInvulnerableInterfaces = new List<IInvulnerable>();
 
     private bool hasInterface, hasDied;
     private Collider collider;
@@ -49,8 +49,8 @@ public class Stats : AppBase
         //store invulnerable interface
         if (canBecomeInvulnerable)
         {
-            // Left null when canBecomeInvulnerable is off; AddListener or SetInvulnerable builds it
-            // when first needed.
+            // Left empty when canBecomeInvulnerable is off; SetInvulnerable fills it on the first
+            // call.
             iInvulnerableInterfaces = new List<IInvulnerable>(GetComponentsInChildren<IInvulnerable>(true));
         }
 
@@ -78,7 +78,6 @@ public class Stats : AppBase
         }
         if (_iInvulnerable != null)
         {
-            if (iInvulnerableInterfaces == null) iInvulnerableInterfaces = new List<IInvulnerable>();
             this.iInvulnerableInterfaces.Add(_iInvulnerable);
         }
     }
@@ -90,7 +89,6 @@ public class Stats : AppBase
         {
             Debug.LogFormat("The stats component of {0} does not have canBecomeInvulnerable set as true.", this.transform.root);
             // This search skips inactive children, unlike Awake, which includes them.
-            if (iInvulnerableInterfaces == null) iInvulnerableInterfaces = new List<IInvulnerable>();
             this.iInvulnerableInterfaces.AddRange(GetComponentsInChildren<IInvulnerable>());
             this.canBecomeInvulnerable = true;
         }
